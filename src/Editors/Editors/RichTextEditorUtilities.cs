@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Infragistics.Windows.Input;
 
 namespace Infragistics.Controls.Editors
 {

@@ -1,5 +1,4 @@
 using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Documents;
 using Infragistics.Documents.RichText;
 using System;
 using System.Collections.Generic;

@@ -280,7 +280,7 @@ namespace Infragistics.Controls.Editors
 
                 if (documentView != null && documentView.Document != null)
                 {
-                    DocumentKeyboardHandler keyboardHandler = documentView.KeyboardHandler;
+                    ViewKeyboardHandler keyboardHandler = documentView.KeyboardHandler;
 
                     #region  All Format Info
                     CharacterSettings characterSettingsBeforeBackspace = keyboardHandler.CharacterSettingsInEffectBeforeLastBackspace;

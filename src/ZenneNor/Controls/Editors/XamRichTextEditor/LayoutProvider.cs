@@ -7,16 +7,11 @@ using System.Windows.Media;
 using Infragistics.Documents.RichText;
 using Infragistics.Controls.Editors.Primitives;
 using System.Diagnostics;
-using Infragistics.Controls.Shared;
 using Infragistics.Shared;
-using Infragistics.Windows.Controls.Shared;
-using Infragistics.Windows.Controls;
 using System.Windows.Shapes;
 using System.Collections;
 using System.IO;
 using Infragistics.Controls.Primitives;
-using Infragistics.Windows.Automation.Peers;
-using Infragistics.Windows.Automation.Peers.Internal;
 
 namespace Infragistics.Controls.Editors
 {
@@ -514,7 +509,7 @@ namespace Infragistics.Controls.Editors
 				{
 					documentView.ResizeTimer.Start();					
 				}
-				if (!documentView.IsResizeOperationInProgress && documentView.LayoutStyle == LayoutStyle.WebLayout)
+				if (!documentView.IsResizeOperationInProgress && documentView.LayoutStyle == RichDocumentViewLayoutStyle.WebLayout)
 				{
 					var webLayoutManager = (WebLayoutManager)layoutManager;
 					webLayoutManager.LayoutTargetWidth = this.RichTextEditor.GetSmallestTextAreaWidthInAllViews(documentView, availableSize.Width);

@@ -289,7 +289,7 @@ namespace Infragistics.Controls.Editors
 
 			#region ThemeManager
 
-			Themes.ThemeManager.RegisterControl(typeof(XamRichTextEditor));
+			ThemeManager.RegisterControl(typeof(XamRichTextEditor));
 
 			#endregion // ThemeManager
 		}

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Collections.ObjectModel;
+using System.Windows.Automation.Peers;
+using Infragistics.AutomationPeers;
+using Infragistics.Collections;
+using Infragistics.Controls;
+using Infragistics.Controls.Editors.Primitives;
+using Infragistics.Controls.Menus;
+using Infragistics.Controls.Primitives;
+using Infragistics.Documents.RichText;
+using Infragistics.Documents.RichText.Serialization;
+using Infragistics.Shared;
+using Infragistics.Undo;
+using Infragistics.Windows;
+using Infragistics.Windows.Helpers;
+using Infragistics.Windows.Ime;
+using Infragistics.Windows.Internal;
+using Infragistics.Windows.Licensing;
+using Infragistics.Windows.Themes;
+
+namespace Infragistics.Controls.Editors
+{
+	public class Caret : INotifyPropertyChanged
+	{
+		internal Caret(RichDocumentView documentView) { throw new NotImplementedException(); }
+		public event PropertyChangedEventHandler PropertyChanged;
+		public VersionedDocumentOffset DocumentOffset { get; }
+		public Point PixelLocation { get; }
+		public double Width { get; }
+		internal RichTextCaretPresenter Presenter { get; }
+		internal double PreferredCaretOffsetX { get; set; }
+		internal CaretPixelLocationOverrideMode PixelLocationOverrideMode { get; set; }
+		internal int PixelLocationOverridePreNavigationOffset { get; set; }
+		internal void SetDocumentOffset(int documentOffset, bool arg2 = false, bool arg3 = false) { throw new NotImplementedException(); }
+		internal void TranslateDocumentOffsetToCurrentVersion(OffsetTrackingMode trackingMode) { throw new NotImplementedException(); }
+		internal void InitializeLocation() { throw new NotImplementedException(); }
+		internal void UpdateVisibility() { throw new NotImplementedException(); }
+		internal void VerifyPixelLocation(CharacterSettings characterSettings) { throw new NotImplementedException(); }
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Collections.ObjectModel;
+using System.Windows.Automation.Peers;
+using Infragistics.AutomationPeers;
+using Infragistics.Collections;
+using Infragistics.Controls;
+using Infragistics.Controls.Editors;
+using Infragistics.Controls.Menus;
+using Infragistics.Controls.Primitives;
+using Infragistics.Documents.RichText;
+using Infragistics.Documents.RichText.Serialization;
+using Infragistics.Shared;
+using Infragistics.Undo;
+using Infragistics.Windows;
+using Infragistics.Windows.Helpers;
+using Infragistics.Windows.Ime;
+using Infragistics.Windows.Internal;
+using Infragistics.Windows.Licensing;
+using Infragistics.Windows.Themes;
+
+namespace Infragistics.Controls.Editors.Primitives
+{
+	internal class ContentElementClippingHost : Panel, IContentElementHost
+	{
+		internal ContentElementClippingHost(ILayoutBlock layoutBlock) { throw new NotImplementedException(); }
+		internal ILayoutBlock LayoutBlock { get; }
+		internal void Initialize(LayoutProvider layoutProvider) { throw new NotImplementedException(); }
+		LayoutPlane IContentElementHost.LayoutPlane { get { throw new NotImplementedException(); } }
+		LayoutProvider IContentElementHost.LayoutProvider { get { throw new NotImplementedException(); } }
+		void IContentElementHost.AddChild(Visual child) { throw new NotImplementedException(); }
+		void IContentElementHost.InsertChild(int index, Visual child) { throw new NotImplementedException(); }
+		void IContentElementHost.RemoveChild(DependencyObject child) { throw new NotImplementedException(); }
+		void IContentElementHost.ClearChildren() { throw new NotImplementedException(); }
+		IEnumerable<Visual> IContentElementHost.GetLineVisuals() { throw new NotImplementedException(); }
+	}
+}

@@ -1,0 +1,41 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Collections.ObjectModel;
+using System.Windows.Automation.Peers;
+using Infragistics.AutomationPeers;
+using Infragistics.Collections;
+using Infragistics.Controls;
+using Infragistics.Controls.Editors;
+using Infragistics.Controls.Menus;
+using Infragistics.Controls.Primitives;
+using Infragistics.Documents.RichText;
+using Infragistics.Documents.RichText.Serialization;
+using Infragistics.Shared;
+using Infragistics.Undo;
+using Infragistics.Windows;
+using Infragistics.Windows.Helpers;
+using Infragistics.Windows.Ime;
+using Infragistics.Windows.Internal;
+using Infragistics.Windows.Licensing;
+using Infragistics.Windows.Themes;
+
+namespace Infragistics.Controls.Editors.Primitives
+{
+	internal class RichDocumentViewTextArea : Panel
+	{
+		internal AdornmentLayersManager AdornmentLayersManager { get; }
+		internal bool ContainsPoint(Point point) { throw new NotImplementedException(); }
+		internal bool ContainsX(Point point) { throw new NotImplementedException(); }
+		internal bool ContainsY(Point point) { throw new NotImplementedException(); }
+		internal bool IsPointAbove(Point point) { throw new NotImplementedException(); }
+		internal bool IsPointBelow(Point point) { throw new NotImplementedException(); }
+		internal bool IsPointLeft(Point point) { throw new NotImplementedException(); }
+		internal bool IsPointRight(Point point) { throw new NotImplementedException(); }
+		internal Point AdjustTextAreaPointForHorizontalViewOffset(Point point) { throw new NotImplementedException(); }
+	}
+}

@@ -1,0 +1,39 @@
+// Stand-in for WeakDictionary<TKey, TValue> of the maker's library (Infragistics.Collections), written for this project from its callers.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Collections.ObjectModel;
+using System.Windows.Automation.Peers;
+using Infragistics.AutomationPeers;
+using Infragistics.Controls;
+using Infragistics.Controls.Editors;
+using Infragistics.Controls.Editors.Primitives;
+using Infragistics.Controls.Menus;
+using Infragistics.Controls.Primitives;
+using Infragistics.Documents.RichText;
+using Infragistics.Documents.RichText.Serialization;
+using Infragistics.Shared;
+using Infragistics.Undo;
+using Infragistics.Windows;
+using Infragistics.Windows.Helpers;
+using Infragistics.Windows.Ime;
+using Infragistics.Windows.Internal;
+using Infragistics.Windows.Licensing;
+using Infragistics.Windows.Themes;
+
+namespace Infragistics.Collections
+{
+	public class WeakDictionary<TKey, TValue>
+	{
+		public WeakDictionary(bool weakKeys, bool weakValues) { throw new NotImplementedException(); }
+		public bool TryGetValue(TKey key, out TValue value) { throw new NotImplementedException(); }
+		public void Add(TKey key, TValue value) { throw new NotImplementedException(); }
+		public bool Remove(TKey key) { throw new NotImplementedException(); }
+		public ICollection<TKey> Keys { get; }
+		public TValue this[TKey key] { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+	}
+}

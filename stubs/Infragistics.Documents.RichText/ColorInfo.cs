@@ -1,0 +1,37 @@
+// Stand-in for ColorInfo of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Collections.ObjectModel;
+using System.Windows.Automation.Peers;
+using Infragistics.AutomationPeers;
+using Infragistics.Collections;
+using Infragistics.Controls;
+using Infragistics.Controls.Editors;
+using Infragistics.Controls.Editors.Primitives;
+using Infragistics.Controls.Menus;
+using Infragistics.Controls.Primitives;
+using Infragistics.Documents.RichText.Serialization;
+using Infragistics.Shared;
+using Infragistics.Undo;
+using Infragistics.Windows;
+using Infragistics.Windows.Helpers;
+using Infragistics.Windows.Ime;
+using Infragistics.Windows.Internal;
+using Infragistics.Windows.Licensing;
+using Infragistics.Windows.Themes;
+
+namespace Infragistics.Documents.RichText
+{
+	public class ColorInfo
+	{
+		public static ColorInfo Automatic { get; }
+		public Color? Color { get; }
+		public Color GetResolvedColor(NodeBase rootNode, AutomaticColorUsageType usage, Shading? backgroundShading) { throw new NotImplementedException(); }
+		public Color GetResolvedColor(RichTextDocument document, AutomaticColorUsageType usage) { throw new NotImplementedException(); }
+	}
+}

@@ -1,0 +1,43 @@
+// Stand-in for Extent of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Collections.ObjectModel;
+using System.Windows.Automation.Peers;
+using Infragistics.AutomationPeers;
+using Infragistics.Collections;
+using Infragistics.Controls;
+using Infragistics.Controls.Editors;
+using Infragistics.Controls.Editors.Primitives;
+using Infragistics.Controls.Menus;
+using Infragistics.Controls.Primitives;
+using Infragistics.Documents.RichText.Serialization;
+using Infragistics.Shared;
+using Infragistics.Undo;
+using Infragistics.Windows;
+using Infragistics.Windows.Helpers;
+using Infragistics.Windows.Ime;
+using Infragistics.Windows.Internal;
+using Infragistics.Windows.Licensing;
+using Infragistics.Windows.Themes;
+
+namespace Infragistics.Documents.RichText
+{
+	public struct Extent
+	{
+		public Extent(double value, ExtentUnitType unitType) { throw new NotImplementedException(); }
+		public double LogicalPixels { get; }
+		public double Points { get; }
+		public static Extent LayoutPaddingX { get; }
+		public static Extent LayoutPaddingY { get; }
+		public static double LogicalToDevicePixelFactor { get; set; }
+		public static double RoundToIntegralDevicePixel(double value) { throw new NotImplementedException(); }
+		public static double CalculateDpiOffsetAdjustment(double offset, bool arg2) { throw new NotImplementedException(); }
+		public static bool operator >(Extent a, Extent b) { throw new NotImplementedException(); }
+		public static bool operator <(Extent a, Extent b) { throw new NotImplementedException(); }
+	}
+}

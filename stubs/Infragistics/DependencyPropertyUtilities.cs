@@ -1,0 +1,39 @@
+// Stand-in for DependencyPropertyUtilities of the maker's library (Infragistics), written for this project from its callers.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
+using System.Collections.ObjectModel;
+using System.Windows.Automation.Peers;
+using Infragistics.AutomationPeers;
+using Infragistics.Collections;
+using Infragistics.Controls;
+using Infragistics.Controls.Editors;
+using Infragistics.Controls.Editors.Primitives;
+using Infragistics.Controls.Menus;
+using Infragistics.Controls.Primitives;
+using Infragistics.Documents.RichText;
+using Infragistics.Documents.RichText.Serialization;
+using Infragistics.Shared;
+using Infragistics.Undo;
+using Infragistics.Windows;
+using Infragistics.Windows.Helpers;
+using Infragistics.Windows.Ime;
+using Infragistics.Windows.Internal;
+using Infragistics.Windows.Licensing;
+using Infragistics.Windows.Themes;
+
+namespace Infragistics
+{
+	public static class DependencyPropertyUtilities
+	{
+		public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata metadata) { throw new NotImplementedException(); }
+		public static DependencyPropertyKey RegisterReadOnly(string name, Type propertyType, Type ownerType, object defaultValue, PropertyChangedCallback changedCallback) { throw new NotImplementedException(); }
+		public static DependencyPropertyKey RegisterAttachedReadOnly(string name, Type propertyType, Type ownerType, object defaultValue, PropertyChangedCallback changedCallback) { throw new NotImplementedException(); }
+		public static PropertyMetadata CreateMetadata(object defaultValue, PropertyChangedCallback changedCallback = null) { throw new NotImplementedException(); }
+		public static string GetName(DependencyProperty property) { throw new NotImplementedException(); }
+	}
+}
