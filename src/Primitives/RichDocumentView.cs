@@ -1373,7 +1373,7 @@ namespace Infragistics.Controls.Editors
 
         internal void ShowContextMenu()
         {
-            this.ShowContextMenu(this.Caret.PixelLocation);
+            this.ShowContextMenu( this.Presenter.TextArea.TranslatePoint( this.Caret.PixelLocation, this.RichTextEditor.RichDocumentViewLayoutPanel ) );
         }
 
         internal void ShowContextMenu( MouseButtonEventArgs e )

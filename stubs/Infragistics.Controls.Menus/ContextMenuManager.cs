@@ -1,36 +1,36 @@
-// Stand-in for ContextMenuManager of the maker's library (Infragistics.Controls.Menus), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's menu library (Infragistics.Controls.Menus), written for this project from its callers.
 
 namespace Infragistics.Controls.Menus
 {
+	/// <summary>
+	/// Associates a context menu with an element (see <see cref="ContextMenuService.SetManager"/>). With <see cref="Menus.OpenMode.Manual"/>,
+	/// the only mode, the menu is opened by code through its IsOpen property.
+	/// </summary>
 	public class ContextMenuManager
 	{
-		public ContextMenuManager() { throw new NotImplementedException(); }
-		public OpenMode OpenMode { get; set; }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a manager without a menu.
+		/// </summary>
+		public ContextMenuManager()
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Gets or sets the context menu of the element.
+		/// </summary>
 		public XamContextMenu ContextMenu { get; set; }
+
+		/// <summary>
+		/// Gets or sets how the menu is opened.
+		/// </summary>
+		public OpenMode OpenMode { get; set; }
+
+		#endregion //Properties
 	}
 }

@@ -1,35 +1,45 @@
-// Stand-in for ContextMenuService of the maker's library (Infragistics.Controls.Menus), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
+// Stand-in for the maker's menu library (Infragistics.Controls.Menus), written for this project from its callers.
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Menus
 {
+	/// <summary>
+	/// Holds the <see cref="ContextMenuManager"/> of an element.
+	/// </summary>
 	public static class ContextMenuService
 	{
-		public static ContextMenuManager GetManager(DependencyObject element) { throw new NotImplementedException(); }
-		public static void SetManager(DependencyObject element, ContextMenuManager manager) { throw new NotImplementedException(); }
+		#region Dependency properties
+
+		private static readonly DependencyProperty ManagerProperty = DependencyProperty.RegisterAttached("Manager",
+			typeof(ContextMenuManager), typeof(ContextMenuService), new PropertyMetadata(null));
+
+		#endregion //Dependency properties
+
+		#region Methods
+
+		/// <summary>
+		/// Returns the context menu manager of the element, or null if it has none.
+		/// </summary>
+		/// <param name="element">The element.</param>
+		public static ContextMenuManager GetManager(DependencyObject element)
+		{
+			CoreUtilities.ValidateNotNull(element, "element");
+
+			return (ContextMenuManager)element.GetValue(ManagerProperty);
+		}
+
+		/// <summary>
+		/// Sets the context menu manager of the element.
+		/// </summary>
+		/// <param name="element">The element.</param>
+		/// <param name="manager">The manager, or null to remove it.</param>
+		public static void SetManager(DependencyObject element, ContextMenuManager manager)
+		{
+			CoreUtilities.ValidateNotNull(element, "element");
+
+			element.SetValue(ManagerProperty, manager);
+		}
+
+		#endregion //Methods
 	}
 }

@@ -1,32 +1,11 @@
-// Stand-in for OpeningEventArgs of the maker's library (Infragistics.Controls.Menus), written for this project from its callers.
+// Stand-in for the maker's menu library (Infragistics.Controls.Menus), written for this project from its callers.
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Menus
 {
+	/// <summary>
+	/// Event data of <see cref="XamContextMenu.Opening"/>, raised when the menu is about to open.
+	/// </summary>
 	public class OpeningEventArgs : EventArgs
 	{
 	}

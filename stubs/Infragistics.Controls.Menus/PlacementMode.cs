@@ -1,34 +1,16 @@
-// Stand-in for PlacementMode of the maker's library (Infragistics.Controls.Menus), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's menu library (Infragistics.Controls.Menus), written for this project from its callers.
 
 namespace Infragistics.Controls.Menus
 {
+	/// <summary>
+	/// Where a <see cref="XamContextMenu"/> opens.
+	/// </summary>
 	public enum PlacementMode
 	{
+		/// <summary>
+		/// At a point given by the caller (normally the mouse point): the menu's HorizontalOffset and VerticalOffset, relative to its
+		/// PlacementTarget (or PopupParent). Without either, at the mouse position.
+		/// </summary>
 		MousePoint
 	}
 }

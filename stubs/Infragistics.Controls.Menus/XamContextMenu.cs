@@ -1,43 +1,140 @@
-// Stand-in for XamContextMenu of the maker's library (Infragistics.Controls.Menus), written for this project from its callers.
+// Stand-in for the maker's menu library (Infragistics.Controls.Menus), written for this project from its callers.
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+using WpfPlacementMode = System.Windows.Controls.Primitives.PlacementMode;
 
 namespace Infragistics.Controls.Menus
 {
-	public class XamContextMenu : ItemsControl
+	/// <summary>
+	/// A context menu: WPF's <see cref="ContextMenu"/> (items, IsOpen, PlacementTarget, offsets), raising <see cref="Opening"/> when
+	/// it opens, <see cref="Closing"/> when it starts closing and <see cref="Closed"/> once it is closed.
+	/// </summary>
+	public class XamContextMenu : ContextMenu
 	{
-		public XamContextMenu() { throw new NotImplementedException(); }
-		public bool IsOpen { get; set; }
-		public PlacementMode Placement { get; set; }
-		public UIElement PlacementTarget { get; set; }
-		public double VerticalOffset { get; set; }
-		public double HorizontalOffset { get; set; }
+		#region Constructor
+
+		static XamContextMenu()
+		{
+			ContextMenu.IsOpenProperty.OverrideMetadata(typeof(XamContextMenu), new FrameworkPropertyMetadata(new PropertyChangedCallback(OnIsOpenChanged)));
+		}
+
+		/// <summary>
+		/// Creates an empty, closed context menu.
+		/// </summary>
+		public XamContextMenu()
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		#region Placement
+
+		/// <summary>
+		/// Gets or sets where the menu opens (see <see cref="PlacementMode"/>).
+		/// </summary>
+		public new PlacementMode Placement { get; set; }
+
+		#endregion //Placement
+
+		#region PopupParent
+
+		/// <summary>
+		/// Gets or sets the panel the menu belongs to; it is the element the menu is placed against when no PlacementTarget is set.
+		/// </summary>
 		public Panel PopupParent { get; set; }
-		public event EventHandler<OpeningEventArgs> Opening;
+
+		#endregion //PopupParent
+
+		#endregion //Properties
+
+		#region Methods
+
+		#region OnClosed
+
+		/// <summary>
+		/// Called when the menu has closed: raises WPF's routed Closed event, then <see cref="Closed"/>.
+		/// </summary>
+		protected override void OnClosed(RoutedEventArgs e)
+		{
+			base.OnClosed(e);
+
+			EventHandler<EventArgs> handler = this.Closed;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
+		}
+
+		#endregion //OnClosed
+
+		#region OnIsOpenChanged
+
+		// Runs after ContextMenu's own handling and before the popup follows IsOpen, so Opening comes before the menu shows
+		// and Closing before the popup closes (and Closed).
+		private static void OnIsOpenChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			XamContextMenu menu = (XamContextMenu)d;
+
+			if ((bool)e.NewValue)
+			{
+				menu.ApplyPlacement();
+
+				EventHandler<OpeningEventArgs> handler = menu.Opening;
+				if (handler != null)
+					handler(menu, new OpeningEventArgs());
+			}
+			else
+			{
+				EventHandler<CancellableEventArgs> handler = menu.Closing;
+				if (handler != null)
+					handler(menu, new CancellableEventArgs());
+			}
+		}
+
+		#endregion //OnIsOpenChanged
+
+		#region ApplyPlacement
+
+		// Maps Placement onto WPF's placement: at (HorizontalOffset, VerticalOffset) relative to the target, else at the mouse.
+		private void ApplyPlacement()
+		{
+			UIElement target = this.PlacementTarget ?? this.PopupParent;
+
+			if (target != null)
+			{
+				if (this.PlacementTarget == null)
+					this.SetCurrentValue(ContextMenu.PlacementTargetProperty, target);
+
+				base.Placement = WpfPlacementMode.Relative;
+			}
+			else
+			{
+				base.Placement = WpfPlacementMode.MousePoint;
+			}
+		}
+
+		#endregion //ApplyPlacement
+
+		#endregion //Methods
+
+		#region Events
+
+		/// <summary>
+		/// Occurs once the menu has closed.
+		/// </summary>
+		public new event EventHandler<EventArgs> Closed;
+
+		/// <summary>
+		/// Occurs when the menu starts closing.
+		/// </summary>
 		public event EventHandler<CancellableEventArgs> Closing;
-		public event EventHandler<EventArgs> Closed;
+
+		/// <summary>
+		/// Occurs when the menu opens, before it is shown.
+		/// </summary>
+		public event EventHandler<OpeningEventArgs> Opening;
+
+		#endregion //Events
 	}
 }

@@ -1,35 +1,62 @@
-// Stand-in for XamMenuItem of the maker's library (Infragistics.Controls.Menus), written for this project from its callers.
+// Stand-in for the maker's menu library (Infragistics.Controls.Menus), written for this project from its callers.
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Menus
 {
-	public class XamMenuItem : HeaderedItemsControl
+	/// <summary>
+	/// An item of a <see cref="XamContextMenu"/>: WPF's <see cref="MenuItem"/> (Header, sub-items in Items, IsEnabled), with a
+	/// plain <see cref="Click"/> event. When a command source is attached with <see cref="Commanding.CommandProperty"/>, the item
+	/// is enabled only while the command can execute.
+	/// </summary>
+	public class XamMenuItem : MenuItem
 	{
-		public XamMenuItem() { throw new NotImplementedException(); }
-		public event EventHandler Click;
+		#region Constructor
+
+		/// <summary>
+		/// Creates a menu item.
+		/// </summary>
+		public XamMenuItem()
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns false when the item's command (see <see cref="Commanding.CommandProperty"/>) cannot execute.
+		/// </summary>
+		protected override bool IsEnabledCore
+		{
+			get { return base.IsEnabledCore && Commanding.GetCanExecute(this); }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>
+		/// Called when the item is clicked: raises WPF's routed Click, then <see cref="Click"/>.
+		/// </summary>
+		protected override void OnClick()
+		{
+			base.OnClick();
+
+			EventHandler handler = this.Click;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
+		}
+
+		#endregion //Methods
+
+		#region Events
+
+		/// <summary>
+		/// Occurs when the item is clicked (after WPF's routed <see cref="MenuItem.Click"/> event).
+		/// </summary>
+		public new event EventHandler Click;
+
+		#endregion //Events
 	}
 }

@@ -1,34 +1,22 @@
-// Stand-in for XamMenuSeparator of the maker's library (Infragistics.Controls.Menus), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
+// Stand-in for the maker's menu library (Infragistics.Controls.Menus), written for this project from its callers.
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Menus
 {
-	public class XamMenuSeparator : Control
+	/// <summary>
+	/// A separator line between the items of a <see cref="XamContextMenu"/>; WPF's <see cref="Separator"/>, styled as a menu separator.
+	/// </summary>
+	public class XamMenuSeparator : Separator
 	{
-		public XamMenuSeparator() { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a separator.
+		/// </summary>
+		public XamMenuSeparator()
+		{
+		}
+
+		#endregion //Constructor
 	}
 }

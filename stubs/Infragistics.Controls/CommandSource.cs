@@ -1,36 +1,30 @@
-// Stand-in for CommandSource of the maker's library (Infragistics.Controls), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
+// Stand-in for the maker's shared commanding library (Infragistics.Controls), written for this project from its callers.
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls
 {
+	/// <summary>
+	/// Describes a command to invoke when an event of an element occurs. Attach it to the element with <see cref="Commanding.CommandProperty"/>.
+	/// </summary>
 	public class CommandSource
 	{
-		public ICommand Command { get; set; }
-		public object Parameter { get; set; }
+		#region Properties
+
+		/// <summary>
+		/// Gets or sets the command to invoke.
+		/// </summary>
+		public virtual ICommand Command { get; set; }
+
+		/// <summary>
+		/// Gets or sets the name of the element's event that invokes the command (e.g. "Click").
+		/// </summary>
 		public string EventName { get; set; }
+
+		/// <summary>
+		/// Gets or sets the parameter passed to the command; when null, the command target supplies it.
+		/// </summary>
+		public object Parameter { get; set; }
+
+		#endregion //Properties
 	}
 }

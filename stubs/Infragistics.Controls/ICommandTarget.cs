@@ -1,35 +1,24 @@
-// Stand-in for ICommandTarget of the maker's library (Infragistics.Controls), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
+// Stand-in for the maker's shared commanding library (Infragistics.Controls), written for this project from its callers.
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls
 {
+	/// <summary>
+	/// An object that commands raised by command sources (<see cref="Commanding"/>) can act on.
+	/// Targets are registered with <see cref="CommandSourceManager.RegisterCommandTarget"/>.
+	/// </summary>
 	public interface ICommandTarget
 	{
+		/// <summary>
+		/// Returns the parameter to pass to the command of the source, used when the source has no <see cref="CommandSource.Parameter"/>.
+		/// </summary>
+		/// <param name="source">The command source being invoked.</param>
 		object GetParameter(CommandSource source);
+
+		/// <summary>
+		/// Returns whether this target handles the command.
+		/// </summary>
+		/// <param name="command">The command about to be executed or queried.</param>
 		bool SupportsCommand(ICommand command);
 	}
 }

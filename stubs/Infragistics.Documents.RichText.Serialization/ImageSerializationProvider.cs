@@ -1,34 +1,106 @@
-// Stand-in for ImageSerializationProvider of the maker's library (Infragistics.Documents.RichText.Serialization), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine serialization (Infragistics.Documents.RichText.Serialization), written for this project from its callers.
+using System.IO;
+using System.Windows.Media.Imaging;
 
 namespace Infragistics.Documents.RichText.Serialization
 {
+	/// <summary>
+	/// Images on the clipboard as bitmaps: an image of a fragment is written as a bitmap (or PNG to a stream), and a bitmap is read as
+	/// a document holding one image.
+	/// </summary>
 	public class ImageSerializationProvider : SerializationProviderBase
 	{
-		public static ImageSerializationProvider Instance { get; }
+		#region Member Variables
+
+		private static readonly ImageSerializationProvider s_instance = new ImageSerializationProvider();
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		private ImageSerializationProvider()
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>Returns the provider.</summary>
+		public static ImageSerializationProvider Instance
+		{
+			get { return s_instance; }
+		}
+
+		internal override string ClipboardFormat
+		{
+			get { return "Bitmap"; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>Writes the first image of the fragment as PNG (nothing when it holds no bitmap image).</summary>
+		internal override void Save(RichTextDocument fragment, Stream stream)
+		{
+			BitmapSource bitmap = FindBitmap(fragment.RootNode);
+
+			if (bitmap == null)
+				return;
+
+			PngBitmapEncoder encoder = new PngBitmapEncoder();
+			encoder.Frames.Add(BitmapFrame.Create(bitmap));
+			encoder.Save(stream);
+		}
+
+		internal override RichTextDocument Load(Stream stream)
+		{
+			BitmapDecoder decoder = BitmapDecoder.Create(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
+			return decoder.Frames.Count > 0 ? CreateDocument(decoder.Frames[0]) : new RichTextDocument();
+		}
+
+		internal override object CreateClipboardValue(RichTextDocument fragment)
+		{
+			return FindBitmap(fragment.RootNode);
+		}
+
+		internal override RichTextDocument CreateDocumentFromClipboardValue(object value)
+		{
+			BitmapSource bitmap = value as BitmapSource;
+			return bitmap != null ? CreateDocument(bitmap) : null;
+		}
+
+		private static RichTextDocument CreateDocument(BitmapSource bitmap)
+		{
+			if (bitmap.CanFreeze && bitmap.IsFrozen == false)
+				bitmap.Freeze();
+
+			RichTextDocument document = new RichTextDocument();
+			string cancelMessage;
+			document.StopUndoLogging();
+			document.InsertImage(0, bitmap, bitmap.Width, bitmap.Height, out cancelMessage);
+			return document;
+		}
+
+		private static BitmapSource FindBitmap(NodeBase node)
+		{
+			ImageNode image = node as ImageNode;
+
+			if (image != null)
+				return image.ImageSource as BitmapSource;
+
+			foreach (NodeBase child in node.ChildNodes)
+			{
+				BitmapSource bitmap = FindBitmap(child);
+
+				if (bitmap != null)
+					return bitmap;
+			}
+
+			return null;
+		}
+
+		#endregion //Methods
 	}
 }

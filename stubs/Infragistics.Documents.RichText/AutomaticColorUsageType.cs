@@ -1,38 +1,25 @@
-// Stand-in for AutomaticColorUsageType of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// What an automatic colour is resolved for.
+	/// </summary>
 	public enum AutomaticColorUsageType
 	{
+		/// <summary>A foreground such as a border line: black, or white on a dark background.</summary>
 		Foreground,
+
+		/// <summary>The text of a line: black, or white on a dark background.</summary>
 		ForegroundText,
+
+		/// <summary>The text of a run: black, or white on a dark background.</summary>
 		RunText,
+
+		/// <summary>A background that is painted: the document background, white by default.</summary>
 		Background,
+
+		/// <summary>A background painted over other backgrounds: transparent when automatic.</summary>
 		BackgroundAll
 	}
 }

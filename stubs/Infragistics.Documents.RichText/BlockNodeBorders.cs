@@ -1,37 +1,64 @@
-// Stand-in for BlockNodeBorders of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The four borders of a block (paragraph or table cell); a side may be null when it has no border.
+	/// </summary>
 	public class BlockNodeBorders
 	{
-		public RichTextBorder Left { get; }
-		public RichTextBorder Top { get; }
-		public RichTextBorder Right { get; }
-		public RichTextBorder Bottom { get; }
+		#region Member Variables
+
+		private readonly RichTextBorder _left;
+		private readonly RichTextBorder _top;
+		private readonly RichTextBorder _right;
+		private readonly RichTextBorder _bottom;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal BlockNodeBorders(RichTextBorder left, RichTextBorder top, RichTextBorder right, RichTextBorder bottom)
+		{
+			this._left = left;
+			this._top = top;
+			this._right = right;
+			this._bottom = bottom;
+		}
+
+		internal BlockNodeBorders(RichTextBorder all)
+			: this(all, all, all, all)
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>Returns the left border.</summary>
+		public RichTextBorder Left
+		{
+			get { return this._left; }
+		}
+
+		/// <summary>Returns the top border.</summary>
+		public RichTextBorder Top
+		{
+			get { return this._top; }
+		}
+
+		/// <summary>Returns the right border.</summary>
+		public RichTextBorder Right
+		{
+			get { return this._right; }
+		}
+
+		/// <summary>Returns the bottom border.</summary>
+		public RichTextBorder Bottom
+		{
+			get { return this._bottom; }
+		}
+
+		#endregion //Properties
 	}
 }

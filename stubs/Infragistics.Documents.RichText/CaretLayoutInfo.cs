@@ -1,36 +1,58 @@
-// Stand-in for CaretLayoutInfo of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// Where and how tall the caret is drawn for a document offset.
+	/// </summary>
 	public struct CaretLayoutInfo
 	{
-		public Point OverallTopLeftCaretPoint { get; }
-		public double CaretHeight { get; }
-		public double ContentHeight { get; }
+		#region Member Variables
+
+		private readonly Point _overallTopLeftCaretPoint;
+		private readonly double _caretHeight;
+		private readonly double _contentHeight;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal CaretLayoutInfo(Point overallTopLeftCaretPoint, double caretHeight, double contentHeight)
+		{
+			this._overallTopLeftCaretPoint = overallTopLeftCaretPoint;
+			this._caretHeight = caretHeight;
+			this._contentHeight = contentHeight;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the top left point of the caret in layout coordinates.
+		/// </summary>
+		public Point OverallTopLeftCaretPoint
+		{
+			get { return this._overallTopLeftCaretPoint; }
+		}
+
+		/// <summary>
+		/// Returns the height of the caret.
+		/// </summary>
+		public double CaretHeight
+		{
+			get { return this._caretHeight; }
+		}
+
+		/// <summary>
+		/// Returns the distance from the top of the caret's line to the bottom of the caret.
+		/// </summary>
+		public double ContentHeight
+		{
+			get { return this._contentHeight; }
+		}
+
+		#endregion //Properties
 	}
 }

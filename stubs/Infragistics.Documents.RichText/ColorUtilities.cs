@@ -1,34 +1,26 @@
-// Stand-in for ColorUtilities of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// Colour helpers of the document model.
+	/// </summary>
 	public static class ColorUtilities
 	{
-		public static Color? ResolveHighlightColor(HighlightColor? highlightColor) { throw new NotImplementedException(); }
+		#region Methods
+
+		/// <summary>
+		/// Returns the colour of a highlight, or null when there is none.
+		/// </summary>
+		public static Color? ResolveHighlightColor(HighlightColor? highlightColor)
+		{
+			if (highlightColor == null || highlightColor.Value.IsNone)
+				return null;
+
+			return ColorInfo.ToColor(highlightColor.Value.Argb);
+		}
+
+		#endregion //Methods
 	}
 }

@@ -1,34 +1,48 @@
-// Stand-in for DocumentContentChangedEventArgs of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The arguments of <see cref="RichTextDocument.ContentChanged"/>.
+	/// </summary>
 	public class DocumentContentChangedEventArgs : EventArgs
 	{
-		public DocumentChangeType ChangeType { get; }
+		#region Member Variables
+
+		private readonly DocumentChangeType _changeType;
+		private readonly RichTextDocumentVersion _version;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal DocumentContentChangedEventArgs(DocumentChangeType changeType, RichTextDocumentVersion version)
+		{
+			this._changeType = changeType;
+			this._version = version;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns whether text/structure changed or only formatting.
+		/// </summary>
+		public DocumentChangeType ChangeType
+		{
+			get { return this._changeType; }
+		}
+
+		/// <summary>
+		/// Returns the document version the change produced.
+		/// </summary>
+		internal RichTextDocumentVersion Version
+		{
+			get { return this._version; }
+		}
+
+		#endregion //Properties
 	}
 }

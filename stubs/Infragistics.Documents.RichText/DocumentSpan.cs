@@ -1,38 +1,72 @@
-// Stand-in for DocumentSpan of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// A range of document offsets: a start and a length.
+	/// </summary>
 	public struct DocumentSpan
 	{
-		public DocumentSpan(int start, int length) { throw new NotImplementedException(); }
-		public int Start { get; }
-		public int End { get; }
-		public int Length { get; }
-		public bool Contains(int documentOffset) { throw new NotImplementedException(); }
+		#region Member Variables
+
+		private readonly int _start;
+		private readonly int _length;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		/// <summary>
+		/// Creates a span of the given length starting at the given offset.
+		/// </summary>
+		public DocumentSpan(int start, int length)
+		{
+			this._start = start;
+			this._length = length;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>Returns the first offset of the span.</summary>
+		public int Start
+		{
+			get { return this._start; }
+		}
+
+		/// <summary>Returns the offset just after the span.</summary>
+		public int End
+		{
+			get { return this._start + this._length; }
+		}
+
+		/// <summary>Returns the number of offsets in the span.</summary>
+		public int Length
+		{
+			get { return this._length; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>
+		/// Returns true when the offset lies in the span (Start inclusive, End exclusive).
+		/// </summary>
+		public bool Contains(int documentOffset)
+		{
+			return documentOffset >= this._start && documentOffset < this.End;
+		}
+
+		/// <summary>
+		/// Returns the span as "[start, end)".
+		/// </summary>
+		public override string ToString()
+		{
+			return "[" + this._start + ", " + this.End + ")";
+		}
+
+		#endregion //Methods
 	}
 }

@@ -1,37 +1,75 @@
-// Stand-in for HighlightColor of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The highlight colour of text (the marker pen colour); a transparent value means no highlight.
+	/// </summary>
 	public struct HighlightColor
 	{
-		public static bool operator ==(HighlightColor a, HighlightColor b) { throw new NotImplementedException(); }
-		public static bool operator !=(HighlightColor a, HighlightColor b) { throw new NotImplementedException(); }
-		public override bool Equals(object obj) { throw new NotImplementedException(); }
-		public override int GetHashCode() { throw new NotImplementedException(); }
+		#region Member Variables
+
+		private readonly uint _argb;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal HighlightColor(uint argb)
+		{
+			this._argb = argb;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		internal uint Argb
+		{
+			get { return this._argb; }
+		}
+
+		internal bool IsNone
+		{
+			get { return (this._argb >> 24) == 0; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>
+		/// Returns true when the object is the same highlight colour.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			return obj is HighlightColor && ((HighlightColor)obj)._argb == this._argb;
+		}
+
+		/// <summary>
+		/// Returns a hash code of the colour.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return (int)this._argb;
+		}
+
+		#endregion //Methods
+
+		#region Operators
+
+		/// <summary>Returns true when both are the same colour.</summary>
+		public static bool operator ==(HighlightColor a, HighlightColor b)
+		{
+			return a._argb == b._argb;
+		}
+
+		/// <summary>Returns true when the colours differ.</summary>
+		public static bool operator !=(HighlightColor a, HighlightColor b)
+		{
+			return a._argb != b._argb;
+		}
+
+		#endregion //Operators
 	}
 }

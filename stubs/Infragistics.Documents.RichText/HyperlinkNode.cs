@@ -1,35 +1,48 @@
-// Stand-in for HyperlinkNode of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// A hyperlink: runs of text that link to an address.
+	/// </summary>
 	public class HyperlinkNode : NodeBase
 	{
-		public string Uri { get; }
-		public string TooltipResolved { get; }
+		#region Constructor
+
+		internal HyperlinkNode(string uri, string tooltip)
+			: base(true)
+		{
+			this.Uri = uri;
+			this.Tooltip = tooltip;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>Returns the address the hyperlink goes to.</summary>
+		public string Uri { get; internal set; }
+
+		/// <summary>Returns the tool tip of the hyperlink, or null.</summary>
+		public string Tooltip { get; internal set; }
+
+		/// <summary>Returns the tool tip, or the address when there is none.</summary>
+		public string TooltipResolved
+		{
+			get { return this.Tooltip ?? this.Uri; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		internal override NodeBase CloneNode()
+		{
+			HyperlinkNode clone = new HyperlinkNode(this.Uri, this.Tooltip);
+			this.CloneChildrenTo(clone);
+			return clone;
+		}
+
+		#endregion //Methods
 	}
 }

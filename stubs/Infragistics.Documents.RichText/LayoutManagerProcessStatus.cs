@@ -1,38 +1,25 @@
-// Stand-in for LayoutManagerProcessStatus of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The state of a layout manager's layout.
+	/// </summary>
 	public enum LayoutManagerProcessStatus
 	{
+		/// <summary>The state is not known.</summary>
 		Unknown,
+
+		/// <summary>No layout has been made yet.</summary>
 		NotFormatted,
+
+		/// <summary>The document or the target width changed; a new layout is pending.</summary>
 		WaitingForLayout,
+
+		/// <summary>A layout is being made.</summary>
 		LayoutPhase1,
+
+		/// <summary>The layout is complete and matches the document.</summary>
 		NormalCompleted
 	}
 }

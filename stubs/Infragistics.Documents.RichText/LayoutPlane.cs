@@ -1,35 +1,17 @@
-// Stand-in for LayoutPlane of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The plane (layer) of a layout that a content host renders. All text, tables and inline images of a web layout are in the
+	/// <see cref="Middle"/> plane; nothing floats in front of the text, so the <see cref="Final"/> plane holds no blocks.
+	/// </summary>
 	public enum LayoutPlane
 	{
+		/// <summary>The text plane: paragraphs, tables and inline images.</summary>
 		Middle,
+
+		/// <summary>The plane in front of the text (floating objects).</summary>
 		Final
 	}
 }

@@ -1,36 +1,53 @@
-// Stand-in for NormalizedStartEnd of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The inclusive run of indexes between two values given in any order (e.g. the rows or columns between an anchor cell and the current cell).
+	/// </summary>
 	public struct NormalizedStartEnd
 	{
-		public NormalizedStartEnd(int value1, int value2) { throw new NotImplementedException(); }
-		public int Start { get; }
-		public int Count { get; }
+		#region Member Variables
+
+		private readonly int _start;
+		private readonly int _count;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		/// <summary>
+		/// Creates the run of indexes from the smaller to the larger of the two values, both included.
+		/// </summary>
+		/// <param name="value1">One end of the run.</param>
+		/// <param name="value2">The other end of the run.</param>
+		public NormalizedStartEnd(int value1, int value2)
+		{
+			this._start = Math.Min(value1, value2);
+			this._count = Math.Abs(value1 - value2) + 1;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the smaller value.
+		/// </summary>
+		public int Start
+		{
+			get { return this._start; }
+		}
+
+		/// <summary>
+		/// Returns the number of indexes from the smaller to the larger value, both included.
+		/// </summary>
+		public int Count
+		{
+			get { return this._count; }
+		}
+
+		#endregion //Properties
 	}
 }

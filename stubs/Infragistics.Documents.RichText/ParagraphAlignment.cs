@@ -1,36 +1,22 @@
-// Stand-in for ParagraphAlignment of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The horizontal alignment of the lines of a paragraph.
+	/// </summary>
 	public enum ParagraphAlignment
 	{
+		/// <summary>Lines start at the left indent.</summary>
 		Left,
+
+		/// <summary>Lines are centred.</summary>
 		Center,
-		Right
+
+		/// <summary>Lines end at the right edge.</summary>
+		Right,
+
+		/// <summary>Lines except the last are stretched to the full width.</summary>
+		Justify
 	}
 }

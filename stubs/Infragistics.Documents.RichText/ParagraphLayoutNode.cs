@@ -1,59 +1,382 @@
-// Stand-in for ParagraphLayoutNode of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The layout of a paragraph: a block of lines. The block spans the width available to the paragraph; its content starts after
+	/// the spacing before and ends before the spacing after. Line contents are positioned relative to the block's left edge (indents
+	/// included), lines relative to the content top.
+	/// </summary>
 	public class ParagraphLayoutNode : LayoutNodeBase, ILayoutBlock, ILayoutNodeWithLines
 	{
-		public Extent RelativeOffsetX { get; }
-		public ParagraphSettings SettingsResolved { get; }
-		public int GetIndexOfLine(IRichTextLine line) { throw new NotImplementedException(); }
-		public IRichTextLine GetLineAtIndex(int index) { throw new NotImplementedException(); }
-		public int GetDocumentOffsetCountOfLine(IRichTextLine line, bool includeListNumbers, bool includeNewLine) { throw new NotImplementedException(); }
-		public Extent OverallOffsetY { get; }
-		public int LineCount { get; }
-		ILayoutBlock ILayoutBlock.ParentBlock { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.OverallOffsetX { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.ContentOverallOffsetX { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.ContentOverallOffsetY { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.OverallRect { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.BorderRect { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.ShadingRect { get { throw new NotImplementedException(); } }
-		BlockNodeBorders ILayoutBlock.Borders { get { throw new NotImplementedException(); } }
-		Shading? ILayoutBlock.Shading { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.IsContentClipped { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.IsDropCap { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.HasChildBlocks { get { throw new NotImplementedException(); } }
-		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset) { throw new NotImplementedException(); }
-		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark) { throw new NotImplementedException(); }
-		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort) { throw new NotImplementedException(); }
-		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort) { throw new NotImplementedException(); }
-		int? ILayoutNodeWithLines.GetDocumentOffsetOfLine(IRichTextLine line, bool includeListNumbers) { throw new NotImplementedException(); }
-		Extent ILayoutNodeWithLines.GetExtraSpacingAtTop(IRichTextLine line) { throw new NotImplementedException(); }
-		Extent ILayoutNodeWithLines.GetExtraSpacingAtBottom(IRichTextLine line) { throw new NotImplementedException(); }
+		#region Member Variables
+
+		private List<RichTextLine> _lines = new List<RichTextLine>();
+		private ParagraphSettings _settings = new ParagraphSettings();
+		private ILayoutBlock _parentBlock;
+		private double _relativeOffsetX;
+		private double _spacingBefore;
+		private double _spacingAfter;
+		private double _contentHeight;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal ParagraphLayoutNode(LayoutManagerBase layoutManager, ParagraphNode paragraph)
+			: base(layoutManager, paragraph)
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		#region Public Properties
+
+		/// <summary>
+		/// Returns the left edge of the paragraph relative to the content left of the block that contains it.
+		/// </summary>
+		public Extent RelativeOffsetX
+		{
+			get { return Extent.FromLogicalPixels(this._relativeOffsetX); }
+		}
+
+		/// <summary>
+		/// Returns the paragraph settings the layout used (every value that has a default is set).
+		/// </summary>
+		public ParagraphSettings SettingsResolved
+		{
+			get { return this._settings; }
+		}
+
+		/// <summary>
+		/// Returns the top edge of the paragraph's block (the spacing before included).
+		/// </summary>
+		public Extent OverallOffsetY
+		{
+			get { return Extent.FromLogicalPixels(this.Top); }
+		}
+
+		/// <summary>
+		/// Returns the number of lines.
+		/// </summary>
+		public int LineCount
+		{
+			get { return this._lines.Count; }
+		}
+
+		#endregion //Public Properties
+
+		#region Internal Properties
+
+		/// <summary>The document offset of the paragraph (its list prefix) when it was laid out.</summary>
+		internal int StartOffset { get; private set; }
+
+		/// <summary>The document offset after the paragraph mark when it was laid out.</summary>
+		internal int EndOffset { get; private set; }
+
+		/// <summary>The lines of the last layout pass.</summary>
+		internal List<RichTextLine> Lines
+		{
+			get { return this._lines; }
+		}
+
+		/// <summary>The top of the first line in layout coordinates.</summary>
+		internal double ContentTop
+		{
+			get { return this.Top + this._spacingBefore; }
+		}
+
+		/// <summary>The bottom of the last line in layout coordinates.</summary>
+		internal double ContentBottom
+		{
+			get { return this.ContentTop + this._contentHeight; }
+		}
+
+		/// <summary>The right edge of the widest line in layout coordinates.</summary>
+		internal double LinesRight { get; private set; }
+
+		#endregion //Internal Properties
+
+		#endregion //Properties
+
+		#region Methods
+
+		#region Public Methods
+
+		/// <summary>
+		/// Returns the index of the line, or -1 when it is not a line of this paragraph.
+		/// </summary>
+		public int GetIndexOfLine(IRichTextLine line)
+		{
+			RichTextLine richTextLine = line as RichTextLine;
+			return richTextLine != null ? this._lines.IndexOf(richTextLine) : -1;
+		}
+
+		/// <summary>
+		/// Returns the line at the index, or null when the index is out of range.
+		/// </summary>
+		public IRichTextLine GetLineAtIndex(int index)
+		{
+			return index >= 0 && index < this._lines.Count ? this._lines[index] : null;
+		}
+
+		/// <summary>
+		/// Returns the number of document offsets in the line.
+		/// </summary>
+		/// <param name="line">A line of this paragraph.</param>
+		/// <param name="includeListNumbers">True to count the list prefix of the first line.</param>
+		/// <param name="includeNewLine">True to count the line break or paragraph mark that ends the line.</param>
+		public int GetDocumentOffsetCountOfLine(IRichTextLine line, bool includeListNumbers, bool includeNewLine)
+		{
+			RichTextLine richTextLine = line as RichTextLine;
+			return richTextLine != null ? richTextLine.GetOffsetCount(includeListNumbers, includeNewLine) : 0;
+		}
+
+		#endregion //Public Methods
+
+		#region Internal Methods
+
+		/// <summary>
+		/// Lays the paragraph out in the given width and returns its height.
+		/// </summary>
+		internal double Layout(ParagraphNode paragraph, double left, double top, double width, ILayoutBlock parentBlock, LayoutNodeBase parentNode, double parentContentLeft, int startOffset)
+		{
+			this._parentBlock = parentBlock;
+			this.ParentNode = parentNode;
+			this._relativeOffsetX = left - parentContentLeft;
+			this._settings = paragraph.SettingsResolved;
+			this._spacingBefore = GetNonNegative(this._settings.SpacingBefore);
+			this._spacingAfter = GetNonNegative(this._settings.SpacingAfter);
+			this.StartOffset = startOffset;
+			this.EndOffset = startOffset + paragraph.AggregateOffsetCount;
+
+			this.ChildNodesInternal.Clear();
+			this._lines = new ParagraphLineBuilder(this.LayoutManager, paragraph, this._settings, this.ChildNodesInternal).Build(width, this);
+
+			this._contentHeight = 0;
+			double linesWidth = 0;
+			foreach (RichTextLine line in this._lines)
+			{
+				this._contentHeight += line.Height;
+				linesWidth = System.Math.Max(linesWidth, line.Right);
+			}
+
+			this.Left = left;
+			this.Top = top;
+			this.Width = double.IsInfinity(width) ? linesWidth : width;
+			this.Height = this._spacingBefore + this._contentHeight + this._spacingAfter;
+			this.LinesRight = left + linesWidth;
+
+			return this.Height;
+		}
+
+		/// <summary>
+		/// Returns the line that shows the offset (relative to the paragraph start). At the boundary of two lines of a wrapped
+		/// paragraph the offset belongs to the second line unless <paramref name="preferLineEnd"/> is true.
+		/// </summary>
+		internal RichTextLine GetLineAtRelativeOffset(int relativeOffset, bool preferLineEnd)
+		{
+			int count = this._lines.Count;
+			if (count == 0)
+				return null;
+
+			for (int i = 0; i < count; i++)
+			{
+				RichTextLine line = this._lines[i];
+				if (relativeOffset < line.EndOffset)
+				{
+					if (preferLineEnd && i > 0 && relativeOffset == line.StartOffset && this._lines[i - 1].EndsWithNewLine == false)
+						return this._lines[i - 1];
+
+					return line;
+				}
+			}
+
+			return this._lines[count - 1];
+		}
+
+		/// <summary>
+		/// Returns the line at the layout y position, the first or last line when the position is above or below them.
+		/// </summary>
+		internal RichTextLine GetLineAtY(double y)
+		{
+			double relativeY = y - this.ContentTop;
+			RichTextLine result = null;
+
+			foreach (RichTextLine line in this._lines)
+			{
+				result = line;
+				if (relativeY < line.Bottom)
+					break;
+			}
+
+			return result;
+		}
+
+		/// <summary>
+		/// Returns the current document offset of the paragraph start, or null when the paragraph left the document.
+		/// </summary>
+		internal int? GetCurrentStartOffset()
+		{
+			NodeBase node = this.DocumentNode;
+			if (node == null)
+				return null;
+
+			return node.GetDocumentOffset();
+		}
+
+		#endregion //Internal Methods
+
+		#region Private Methods
+
+		private static double GetNonNegative(Extent? extent)
+		{
+			return extent != null ? System.Math.Max(0, extent.Value.LogicalPixels) : 0;
+		}
+
+		private Rect GetContentRect()
+		{
+			double indent = this._settings.LeftIndent != null ? System.Math.Max(0, this._settings.LeftIndent.Value.LogicalPixels) : 0;
+			indent = System.Math.Min(indent, System.Math.Max(0, this.Width));
+			return new Rect(this.Left + indent, this.ContentTop, System.Math.Max(0, this.Width - indent), this._contentHeight);
+		}
+
+		#endregion //Private Methods
+
+		#endregion //Methods
+
+		#region ILayoutBlock Members
+
+		ILayoutBlock ILayoutBlock.ParentBlock
+		{
+			get { return this._parentBlock; }
+		}
+
+		Extent ILayoutBlock.OverallOffsetX
+		{
+			get { return Extent.FromLogicalPixels(this.Left); }
+		}
+
+		Extent ILayoutBlock.ContentOverallOffsetX
+		{
+			get { return Extent.FromLogicalPixels(this.Left); }
+		}
+
+		Extent ILayoutBlock.ContentOverallOffsetY
+		{
+			get { return Extent.FromLogicalPixels(this.ContentTop); }
+		}
+
+		Rect? ILayoutBlock.OverallRect
+		{
+			get { return this.Bounds; }
+		}
+
+		Rect? ILayoutBlock.BorderRect
+		{
+			get { return this.GetContentRect(); }
+		}
+
+		Rect? ILayoutBlock.ShadingRect
+		{
+			get { return this.GetContentRect(); }
+		}
+
+		BlockNodeBorders ILayoutBlock.Borders
+		{
+			get { return this._settings.Borders; }
+		}
+
+		Shading? ILayoutBlock.Shading
+		{
+			get { return this._settings.Shading; }
+		}
+
+		bool ILayoutBlock.IsContentClipped
+		{
+			get { return false; }
+		}
+
+		bool ILayoutBlock.IsDropCap
+		{
+			get { return false; }
+		}
+
+		bool ILayoutBlock.HasChildBlocks
+		{
+			get { return false; }
+		}
+
+		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset)
+		{
+			int? start = this.GetCurrentStartOffset();
+			if (start == null)
+				return null;
+
+			int relativeOffset = documentOffset - start.Value;
+			if (relativeOffset < 0 || relativeOffset >= this.DocumentNode.AggregateOffsetCount)
+				return null;
+
+			return this.GetLineAtRelativeOffset(relativeOffset, false);
+		}
+
+		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark)
+		{
+			RichTextLine richTextLine = line as RichTextLine;
+			if (richTextLine == null || this._lines.Contains(richTextLine) == false)
+				return null;
+
+			double left = richTextLine.Left;
+			double right = System.Math.Max(left, richTextLine.GetRight(includeParagraphMark));
+			return new Rect(this.Left + left, this.ContentTop + richTextLine.Top, right - left, richTextLine.Height);
+		}
+
+		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort)
+		{
+			if (viewPort.IsEmpty)
+				yield break;
+
+			double contentTop = this.ContentTop;
+			foreach (RichTextLine line in this._lines)
+			{
+				if (contentTop + line.Bottom >= viewPort.Top && contentTop + line.Top <= viewPort.Bottom)
+					yield return line;
+			}
+		}
+
+		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort)
+		{
+			yield break;
+		}
+
+		#endregion //ILayoutBlock Members
+
+		#region ILayoutNodeWithLines Members
+
+		int? ILayoutNodeWithLines.GetDocumentOffsetOfLine(IRichTextLine line, bool includeListNumbers)
+		{
+			RichTextLine richTextLine = line as RichTextLine;
+			int? start = this.GetCurrentStartOffset();
+			if (richTextLine == null || start == null || this._lines.Contains(richTextLine) == false)
+				return null;
+
+			return start.Value + richTextLine.StartOffset + (includeListNumbers ? 0 : richTextLine.PrefixOffsetCount);
+		}
+
+		Extent ILayoutNodeWithLines.GetExtraSpacingAtTop(IRichTextLine line)
+		{
+			return Extent.FromLogicalPixels(this._lines.Count > 0 && ReferenceEquals(line, this._lines[0]) ? this._spacingBefore : 0);
+		}
+
+		Extent ILayoutNodeWithLines.GetExtraSpacingAtBottom(IRichTextLine line)
+		{
+			return Extent.FromLogicalPixels(this._lines.Count > 0 && ReferenceEquals(line, this._lines[this._lines.Count - 1]) ? this._spacingAfter : 0);
+		}
+
+		#endregion //ILayoutNodeWithLines Members
 	}
 }

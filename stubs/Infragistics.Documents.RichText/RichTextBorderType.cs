@@ -1,48 +1,43 @@
-// Stand-in for RichTextBorderType of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The line style of a border.
+	/// </summary>
 	public enum RichTextBorderType
 	{
+		/// <summary>No border.</summary>
 		None,
+		/// <summary>One solid line.</summary>
+		Single,
+		/// <summary>A dotted line.</summary>
 		Dotted,
+		/// <summary>A dashed line.</summary>
 		Dashed,
+		/// <summary>Dash and dot segments.</summary>
 		DashDotSegments,
+		/// <summary>Dash, dot, dot segments.</summary>
 		DashDotDotSegments,
+		/// <summary>Large dash and dot segments.</summary>
 		DashDotLargeSegments,
+		/// <summary>Large dash, dot, dot segments.</summary>
 		DashDotDotLargeSegments,
+		/// <summary>A thin line then a thick line with a small gap.</summary>
 		ThinThickSmallGap,
+		/// <summary>A thin line then a thick line with a medium gap.</summary>
 		ThinThickMediumGap,
+		/// <summary>A thin line then a thick line with a large gap.</summary>
 		ThinThickLargeGap,
+		/// <summary>A thick line then a thin line with a small gap.</summary>
 		ThickThinSmallGap,
+		/// <summary>A thick line then a thin line with a medium gap.</summary>
 		ThickThinMediumGap,
+		/// <summary>A thick line then a thin line with a large gap.</summary>
 		ThickThinLargeGap,
+		/// <summary>Three equal lines.</summary>
 		TripleDash,
+		/// <summary>Thin, thick and thin lines with small gaps.</summary>
 		ThinThickThinSmallGap
 	}
 }

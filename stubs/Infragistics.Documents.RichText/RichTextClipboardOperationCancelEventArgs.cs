@@ -1,34 +1,33 @@
-// Stand-in for RichTextClipboardOperationCancelEventArgs of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// Event arguments for a clipboard operation about to be executed; setting Cancel stops it.
+	/// </summary>
 	public class RichTextClipboardOperationCancelEventArgs : CancelEventArgs
 	{
-		public ClipboardOperation ClipboardOperation { get; }
+		#region Constructor
+
+		/// <summary>
+		/// Creates the arguments for the given operation.
+		/// </summary>
+		/// <param name="clipboardOperation">The operation about to be executed.</param>
+		public RichTextClipboardOperationCancelEventArgs(ClipboardOperation clipboardOperation)
+		{
+			this.ClipboardOperation = clipboardOperation;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the operation about to be executed.
+		/// </summary>
+		public ClipboardOperation ClipboardOperation { get; private set; }
+
+		#endregion //Properties
 	}
 }

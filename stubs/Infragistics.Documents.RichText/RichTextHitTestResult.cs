@@ -1,35 +1,48 @@
-// Stand-in for RichTextHitTestResult of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// One hit of a hit test: the area hit and the layout node it belongs to.
+	/// </summary>
 	public class RichTextHitTestResult
 	{
-		public RichTextHitTestResultArea Area { get; }
-		public LayoutNodeBase LayoutNode { get; }
+		#region Member Variables
+
+		private readonly RichTextHitTestResultArea _area;
+		private readonly LayoutNodeBase _layoutNode;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal RichTextHitTestResult(RichTextHitTestResultArea area, LayoutNodeBase layoutNode)
+		{
+			this._area = area;
+			this._layoutNode = layoutNode;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the area hit.
+		/// </summary>
+		public RichTextHitTestResultArea Area
+		{
+			get { return this._area; }
+		}
+
+		/// <summary>
+		/// Returns the layout node hit: the paragraph (text, bullet), the <see cref="HyperlinkLayoutNode"/> (hyperlink), the cell
+		/// (cell selection, column selection, gridline, row edge), the row (row selection, row end) or the table (resize handle).
+		/// </summary>
+		public LayoutNodeBase LayoutNode
+		{
+			get { return this._layoutNode; }
+		}
+
+		#endregion //Properties
 	}
 }

@@ -1,34 +1,19 @@
-// Stand-in for RichTextLineContentType of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The kind of a <see cref="RichTextLineContent"/>.
+	/// </summary>
 	public enum RichTextLineContentType
 	{
-		WordBreak
+		/// <summary>Text (and the spaces that follow it), or a list number or bullet.</summary>
+		Text,
+
+		/// <summary>A tab, a line break or a paragraph mark: content that draws no text of its own.</summary>
+		WordBreak,
+
+		/// <summary>An inline image (<see cref="RichTextLineContent.Content"/> is its <see cref="ImageLayoutNode"/>).</summary>
+		Image
 	}
 }

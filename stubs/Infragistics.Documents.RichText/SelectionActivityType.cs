@@ -1,41 +1,27 @@
-// Stand-in for SelectionActivityType of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The kind of mouse selection in progress, passed to <see cref="Selection.ProcessIntraTableSelection"/>.
+	/// </summary>
 	public enum SelectionActivityType
 	{
+		/// <summary>No selection is in progress.</summary>
 		None,
+		/// <summary>Text is being selected by dragging.</summary>
 		Select,
+		/// <summary>An additional range is being selected by dragging with Ctrl.</summary>
 		MultiSelect,
+		/// <summary>Text is being selected by dragging from inside a table cell.</summary>
 		SelectInsideTableCell,
+		/// <summary>Table cells are being selected.</summary>
 		SelectTableCell,
+		/// <summary>Table columns are being selected.</summary>
 		SelectTableColumn,
+		/// <summary>Table rows are being selected.</summary>
 		SelectTableRow,
+		/// <summary>A list indicator (bullet or number) was clicked.</summary>
 		SelectBullet
 	}
 }

@@ -1,38 +1,73 @@
-// Stand-in for Shading of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The shading (background fill) of text or of a block.
+	/// </summary>
 	public struct Shading
 	{
-		public ColorInfo Background { get; }
-		public static bool operator ==(Shading a, Shading b) { throw new NotImplementedException(); }
-		public static bool operator !=(Shading a, Shading b) { throw new NotImplementedException(); }
-		public override bool Equals(object obj) { throw new NotImplementedException(); }
-		public override int GetHashCode() { throw new NotImplementedException(); }
+		#region Member Variables
+
+		private readonly ColorInfo _background;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal Shading(ColorInfo background)
+		{
+			this._background = background;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the fill colour (automatic when none was given).
+		/// </summary>
+		public ColorInfo Background
+		{
+			get { return this._background ?? ColorInfo.Automatic; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>
+		/// Returns true when the object is a shading with the same fill.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			return obj is Shading && ((Shading)obj).Background == this.Background;
+		}
+
+		/// <summary>
+		/// Returns a hash code of the fill.
+		/// </summary>
+		public override int GetHashCode()
+		{
+			return this.Background.GetHashCode();
+		}
+
+		#endregion //Methods
+
+		#region Operators
+
+		/// <summary>Returns true when both have the same fill.</summary>
+		public static bool operator ==(Shading a, Shading b)
+		{
+			return a.Background == b.Background;
+		}
+
+		/// <summary>Returns true when the fills differ.</summary>
+		public static bool operator !=(Shading a, Shading b)
+		{
+			return a.Background != b.Background;
+		}
+
+		#endregion //Operators
 	}
 }

@@ -1,56 +1,220 @@
-// Stand-in for TableCellLayoutNode of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The layout of a table cell: its paragraphs laid out in the cell's column width less the cell margins. The cell's rectangle
+	/// spans the row's height; its borders are drawn by its <see cref="BorderBlock"/>, the block between the row and the cell.
+	/// </summary>
 	public class TableCellLayoutNode : LayoutNodeBase, ILayoutBlock
 	{
-		public ILayoutBlock ParentBlock { get; }
-		public int Row { get; }
-		public int Column { get; }
-		public int ColumnSpan { get; }
-		public TableLayoutNode ParentTable { get; }
-		public ILayoutBlock BorderBlock { get; }
-		Extent ILayoutBlock.OverallOffsetX { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.OverallOffsetY { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.ContentOverallOffsetX { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.ContentOverallOffsetY { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.OverallRect { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.BorderRect { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.ShadingRect { get { throw new NotImplementedException(); } }
-		BlockNodeBorders ILayoutBlock.Borders { get { throw new NotImplementedException(); } }
-		Shading? ILayoutBlock.Shading { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.IsContentClipped { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.IsDropCap { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.HasChildBlocks { get { throw new NotImplementedException(); } }
-		int ILayoutBlock.LineCount { get { throw new NotImplementedException(); } }
-		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset) { throw new NotImplementedException(); }
-		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark) { throw new NotImplementedException(); }
-		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort) { throw new NotImplementedException(); }
-		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort) { throw new NotImplementedException(); }
+		#region Member Variables
+
+		/// <summary>The margin between the cell's left and right edges and its content.</summary>
+		internal const double MarginX = 7.2;
+		/// <summary>The margin between the cell's top and bottom edges and its content.</summary>
+		internal const double MarginY = 1;
+
+		private readonly TableCellBorderBlock _borderBlock;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal TableCellLayoutNode(LayoutManagerBase layoutManager, TableCellNode cell)
+			: base(layoutManager, cell)
+		{
+			this._borderBlock = new TableCellBorderBlock(this);
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		#region Public Properties
+
+		/// <summary>
+		/// Returns the block that contains the cell: its <see cref="BorderBlock"/> (whose parent is the row).
+		/// </summary>
+		public ILayoutBlock ParentBlock
+		{
+			get { return this._borderBlock; }
+		}
+
+		/// <summary>
+		/// Returns the index of the cell's row in the table.
+		/// </summary>
+		public int Row { get; private set; }
+
+		/// <summary>
+		/// Returns the index of the cell's first column.
+		/// </summary>
+		public int Column { get; private set; }
+
+		/// <summary>
+		/// Returns the number of columns the cell spans.
+		/// </summary>
+		public int ColumnSpan { get; private set; }
+
+		/// <summary>
+		/// Returns the layout of the table the cell belongs to.
+		/// </summary>
+		public TableLayoutNode ParentTable
+		{
+			get { return this.ParentNode != null ? this.ParentNode.ParentNode as TableLayoutNode : null; }
+		}
+
+		/// <summary>
+		/// Returns the block that draws the cell's borders over the cell's whole rectangle.
+		/// </summary>
+		public ILayoutBlock BorderBlock
+		{
+			get { return this._borderBlock; }
+		}
+
+		#endregion //Public Properties
+
+		#region Internal Properties
+
+		/// <summary>The height of the cell's content plus its top and bottom margins.</summary>
+		internal double MinHeight { get; private set; }
+
+		/// <summary>The left edge of the cell's content.</summary>
+		internal double ContentLeft
+		{
+			get { return this.Left + MarginX; }
+		}
+
+		/// <summary>The top edge of the cell's content.</summary>
+		internal double ContentTop
+		{
+			get { return this.Top + MarginY; }
+		}
+
+		#endregion //Internal Properties
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>
+		/// Lays out the cell's content in the given width and returns the height it needs (margins included).
+		/// </summary>
+		internal double Layout(TableCellNode cell, TableRowLayoutNode row, int rowIndex, int column, int columnSpan, double left, double top, double width, ref int offset)
+		{
+			this.ParentNode = row;
+			this.Row = rowIndex;
+			this.Column = column;
+			this.ColumnSpan = columnSpan;
+			this.Left = left;
+			this.Top = top;
+			this.Width = width;
+
+			this.ChildNodesInternal.Clear();
+			double contentWidth = System.Math.Max(1, width - 2 * MarginX);
+			double contentHeight = this.LayoutManager.LayoutBlocks(cell.ChildNodes, this, this, this.ContentLeft, this.ContentTop, contentWidth, ref offset);
+
+			this.MinHeight = contentHeight + 2 * MarginY;
+			this.Height = this.MinHeight;
+			return this.MinHeight;
+		}
+
+		#endregion //Methods
+
+		#region ILayoutBlock Members
+
+		Extent ILayoutBlock.OverallOffsetX
+		{
+			get { return Extent.FromLogicalPixels(this.Left); }
+		}
+
+		Extent ILayoutBlock.OverallOffsetY
+		{
+			get { return Extent.FromLogicalPixels(this.Top); }
+		}
+
+		Extent ILayoutBlock.ContentOverallOffsetX
+		{
+			get { return Extent.FromLogicalPixels(this.ContentLeft); }
+		}
+
+		Extent ILayoutBlock.ContentOverallOffsetY
+		{
+			get { return Extent.FromLogicalPixels(this.ContentTop); }
+		}
+
+		Rect? ILayoutBlock.OverallRect
+		{
+			get { return this.Bounds; }
+		}
+
+		Rect? ILayoutBlock.BorderRect
+		{
+			get { return this.Bounds; }
+		}
+
+		Rect? ILayoutBlock.ShadingRect
+		{
+			get { return this.Bounds; }
+		}
+
+		BlockNodeBorders ILayoutBlock.Borders
+		{
+			get { return null; }
+		}
+
+		Shading? ILayoutBlock.Shading
+		{
+			get { return null; }
+		}
+
+		bool ILayoutBlock.IsContentClipped
+		{
+			get { return false; }
+		}
+
+		bool ILayoutBlock.IsDropCap
+		{
+			get { return false; }
+		}
+
+		bool ILayoutBlock.HasChildBlocks
+		{
+			get { return this.ChildNodesInternal.Count > 0; }
+		}
+
+		int ILayoutBlock.LineCount
+		{
+			get { return 0; }
+		}
+
+		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset)
+		{
+			return null;
+		}
+
+		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark)
+		{
+			return null;
+		}
+
+		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort)
+		{
+			yield break;
+		}
+
+		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort)
+		{
+			foreach (LayoutNodeBase child in this.ChildNodesInternal)
+			{
+				ILayoutBlock block = child as ILayoutBlock;
+				if (block != null && child.IntersectsVertically(viewPort))
+					yield return block;
+			}
+		}
+
+		#endregion //ILayoutBlock Members
 	}
 }

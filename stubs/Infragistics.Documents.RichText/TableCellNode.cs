@@ -1,33 +1,75 @@
-// Stand-in for TableCellNode of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// A cell of a table row: one or more paragraphs; the end mark of its last paragraph is the cell mark.
+	/// </summary>
 	public class TableCellNode : NodeBase
 	{
+		#region Member Variables
+
+		private static readonly BlockNodeBorders s_defaultBorders =
+			new BlockNodeBorders(new RichTextBorder(RichTextBorderType.Single, Extent.FromPoints(0.5), ColorInfo.Automatic));
+
+		private int _columnSpan = 1;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal TableCellNode()
+			: base(true)
+		{
+			this.Borders = s_defaultBorders;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>Gets/sets the number of grid columns the cell covers (1 unless merged).</summary>
+		internal int ColumnSpan
+		{
+			get { return this._columnSpan; }
+			set { this._columnSpan = System.Math.Max(1, value); }
+		}
+
+		/// <summary>Gets/sets the borders of the cell (single thin lines by default).</summary>
+		internal BlockNodeBorders Borders { get; set; }
+
+		/// <summary>Returns the first grid column of the cell.</summary>
+		internal int ColumnIndex
+		{
+			get
+			{
+				int column = 0;
+				NodeBase row = this.Parent;
+
+				for (int i = 0; row != null && row.GetChild(i) != this; i++)
+					column += ((TableCellNode)row.GetChild(i))._columnSpan;
+
+				return column;
+			}
+		}
+
+		/// <summary>Returns the zero-based index of the cell's row in its table.</summary>
+		internal int RowIndex
+		{
+			get { return this.Parent != null ? this.Parent.IndexInParent : -1; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		internal override NodeBase CloneNode()
+		{
+			TableCellNode clone = new TableCellNode { ColumnSpan = this._columnSpan, Borders = this.Borders };
+			this.CloneChildrenTo(clone);
+			return clone;
+		}
+
+		#endregion //Methods
 	}
 }

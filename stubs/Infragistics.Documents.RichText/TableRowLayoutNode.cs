@@ -1,53 +1,236 @@
-// Stand-in for TableRowLayoutNode of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// The layout of a table row: its cells side by side, as tall as the tallest cell (or the row's set height). The row-end mark
+	/// sits just right of the last cell.
+	/// </summary>
 	public class TableRowLayoutNode : LayoutNodeBase, ILayoutBlock
 	{
-		public int Row { get; }
-		public TableCellLayoutNode GetLastCell() { throw new NotImplementedException(); }
-		ILayoutBlock ILayoutBlock.ParentBlock { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.OverallOffsetX { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.OverallOffsetY { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.ContentOverallOffsetX { get { throw new NotImplementedException(); } }
-		Extent ILayoutBlock.ContentOverallOffsetY { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.OverallRect { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.BorderRect { get { throw new NotImplementedException(); } }
-		Rect? ILayoutBlock.ShadingRect { get { throw new NotImplementedException(); } }
-		BlockNodeBorders ILayoutBlock.Borders { get { throw new NotImplementedException(); } }
-		Shading? ILayoutBlock.Shading { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.IsContentClipped { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.IsDropCap { get { throw new NotImplementedException(); } }
-		bool ILayoutBlock.HasChildBlocks { get { throw new NotImplementedException(); } }
-		int ILayoutBlock.LineCount { get { throw new NotImplementedException(); } }
-		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset) { throw new NotImplementedException(); }
-		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark) { throw new NotImplementedException(); }
-		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort) { throw new NotImplementedException(); }
-		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort) { throw new NotImplementedException(); }
+		#region Member Variables
+
+		/// <summary>The width of the area right of the last cell that belongs to the row end.</summary>
+		internal const double RowEndAreaWidth = 16;
+
+		private const double MinRowHeight = 4;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal TableRowLayoutNode(LayoutManagerBase layoutManager, TableRowNode row)
+			: base(layoutManager, row)
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the index of the row in its table.
+		/// </summary>
+		public int Row { get; private set; }
+
+		/// <summary>The document offset of the row-end mark when the row was laid out.</summary>
+		internal int RowEndOffset { get; private set; }
+
+		/// <summary>The height the tallest cell's content needs (margins included).</summary>
+		internal double MinHeight { get; private set; }
+
+		/// <summary>The right edge of the row's last cell.</summary>
+		internal double CellsRight { get; private set; }
+
+		/// <summary>The layout of the row's table.</summary>
+		internal TableLayoutNode Table
+		{
+			get { return this.ParentNode as TableLayoutNode; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		#region Public Methods
+
+		/// <summary>
+		/// Returns the row's last cell, or null when it has none.
+		/// </summary>
+		public TableCellLayoutNode GetLastCell()
+		{
+			int count = this.ChildNodesInternal.Count;
+			return count > 0 ? this.ChildNodesInternal[count - 1] as TableCellLayoutNode : null;
+		}
+
+		#endregion //Public Methods
+
+		#region Internal Methods
+
+		/// <summary>
+		/// Lays out the row's cells in the given column widths and returns the row's height.
+		/// </summary>
+		internal double Layout(TableRowNode row, TableLayoutNode table, int rowIndex, double[] columnWidths, double left, double top, ref int offset)
+		{
+			int rowStart = offset;
+			this.ParentNode = table;
+			this.Row = rowIndex;
+			this.Left = left;
+			this.Top = top;
+			this.ChildNodesInternal.Clear();
+
+			double x = left;
+			int column = 0;
+			double minHeight = MinRowHeight;
+
+			foreach (NodeBase child in row.ChildNodes)
+			{
+				TableCellNode cellNode = child as TableCellNode;
+				if (cellNode == null)
+				{
+					offset += child.AggregateOffsetCount;
+					continue;
+				}
+
+				int span = cellNode.ColumnSpan;
+				double width = 0;
+				for (int i = column; i < column + span; i++)
+					width += i < columnWidths.Length ? columnWidths[i] : TableLayoutNode.DefaultColumnWidth;
+
+				int cellStart = offset;
+				TableCellLayoutNode cell = this.LayoutManager.GetLayoutNode(cellNode, () => new TableCellLayoutNode(this.LayoutManager, cellNode));
+				minHeight = System.Math.Max(minHeight, cell.Layout(cellNode, this, rowIndex, column, span, x, top, width, ref offset));
+				offset = cellStart + cellNode.AggregateOffsetCount;
+				this.ChildNodesInternal.Add(cell);
+
+				x += width;
+				column += span;
+			}
+
+			this.RowEndOffset = rowStart + row.AggregateOffsetCount - 1;
+			offset = rowStart + row.AggregateOffsetCount;
+			this.LayoutManager.RegisterRowEnd(this);
+
+			this.MinHeight = minHeight;
+			double height = minHeight;
+			if (row.Height != null)
+				height = System.Math.Max(height, row.Height.Value.LogicalPixels);
+
+			foreach (LayoutNodeBase cell in this.ChildNodesInternal)
+				cell.Height = height;
+
+			this.CellsRight = x;
+			this.Width = x - left;
+			this.Height = height;
+			return height;
+		}
+
+		#endregion //Internal Methods
+
+		#endregion //Methods
+
+		#region ILayoutBlock Members
+
+		ILayoutBlock ILayoutBlock.ParentBlock
+		{
+			get { return this.ParentNode as ILayoutBlock; }
+		}
+
+		Extent ILayoutBlock.OverallOffsetX
+		{
+			get { return Extent.FromLogicalPixels(this.Left); }
+		}
+
+		Extent ILayoutBlock.OverallOffsetY
+		{
+			get { return Extent.FromLogicalPixels(this.Top); }
+		}
+
+		Extent ILayoutBlock.ContentOverallOffsetX
+		{
+			get { return Extent.FromLogicalPixels(this.Left); }
+		}
+
+		Extent ILayoutBlock.ContentOverallOffsetY
+		{
+			get { return Extent.FromLogicalPixels(this.Top); }
+		}
+
+		Rect? ILayoutBlock.OverallRect
+		{
+			get { return this.Bounds; }
+		}
+
+		Rect? ILayoutBlock.BorderRect
+		{
+			get { return this.Bounds; }
+		}
+
+		Rect? ILayoutBlock.ShadingRect
+		{
+			get { return this.Bounds; }
+		}
+
+		BlockNodeBorders ILayoutBlock.Borders
+		{
+			get { return null; }
+		}
+
+		Shading? ILayoutBlock.Shading
+		{
+			get { return null; }
+		}
+
+		bool ILayoutBlock.IsContentClipped
+		{
+			get { return false; }
+		}
+
+		bool ILayoutBlock.IsDropCap
+		{
+			get { return false; }
+		}
+
+		bool ILayoutBlock.HasChildBlocks
+		{
+			get { return this.ChildNodesInternal.Count > 0; }
+		}
+
+		int ILayoutBlock.LineCount
+		{
+			get { return 0; }
+		}
+
+		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset)
+		{
+			return null;
+		}
+
+		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark)
+		{
+			return null;
+		}
+
+		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort)
+		{
+			yield break;
+		}
+
+		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort)
+		{
+			if (this.IntersectsVertically(viewPort) == false)
+				yield break;
+
+			foreach (LayoutNodeBase child in this.ChildNodesInternal)
+			{
+				TableCellLayoutNode cell = child as TableCellLayoutNode;
+				if (cell != null)
+					yield return cell.BorderBlock;
+			}
+		}
+
+		#endregion //ILayoutBlock Members
 	}
 }

@@ -1,33 +1,59 @@
-// Stand-in for TableRowNode of the maker's library (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 
 namespace Infragistics.Documents.RichText
 {
+	/// <summary>
+	/// A row of a table: its cells, then one row-end mark.
+	/// </summary>
 	public class TableRowNode : NodeBase
 	{
+		#region Constructor
+
+		internal TableRowNode()
+			: base(true)
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>Gets/sets the height of the row (null: as high as its content).</summary>
+		internal Extent? Height { get; set; }
+
+		/// <summary>Returns the table holding the row.</summary>
+		internal TableNode Table
+		{
+			get { return this.Parent as TableNode; }
+		}
+
+		internal override int EndMarkOffsetCount
+		{
+			get { return 1; }
+		}
+
+		internal override char EndMarkCharacter
+		{
+			get { return CellMarkCharacter; }
+		}
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>Returns the cell at the zero-based index, or null.</summary>
+		internal TableCellNode GetCell(int index)
+		{
+			return index >= 0 && index < this.ChildCount ? (TableCellNode)this.GetChild(index) : null;
+		}
+
+		internal override NodeBase CloneNode()
+		{
+			TableRowNode clone = new TableRowNode { Height = this.Height };
+			this.CloneChildrenTo(clone);
+			return clone;
+		}
+
+		#endregion //Methods
 	}
 }

@@ -1,34 +1,15 @@
-// Stand-in for IImeEditor of the maker's library (Infragistics.Windows.Ime), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's shared IME library (Infragistics.Windows.Ime), written for this project from its callers.
 
 namespace Infragistics.Windows.Ime
 {
+	/// <summary>
+	/// An element that edits text through an input method editor (IME).
+	/// </summary>
 	public interface IImeEditor
 	{
+		/// <summary>
+		/// Returns a number that tells this editor apart in IME debug messages (<see cref="ImeDebugHelpers.WriteImeDebugMessage"/>).
+		/// </summary>
 		int DebugId { get; }
 	}
 }

@@ -1,34 +1,21 @@
-// Stand-in for ImeDebugHelpers of the maker's library (Infragistics.Windows.Ime), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's shared IME library (Infragistics.Windows.Ime), written for this project from its callers.
+using System.Diagnostics;
 
 namespace Infragistics.Windows.Ime
 {
+	/// <summary>
+	/// Writes IME diagnostics to the debug output.
+	/// </summary>
 	public static class ImeDebugHelpers
 	{
-		public static void WriteImeDebugMessage(string message, int debugId) { throw new NotImplementedException(); }
+		/// <summary>
+		/// Writes a message about an IME editor to <see cref="Debug"/> (debug builds only).
+		/// </summary>
+		/// <param name="message">The message.</param>
+		/// <param name="debugId">The <see cref="IImeEditor.DebugId"/> of the editor the message is about.</param>
+		public static void WriteImeDebugMessage(string message, int debugId)
+		{
+			Debug.WriteLine(string.Format("IME [{0}]: {1}", debugId, message));
+		}
 	}
 }

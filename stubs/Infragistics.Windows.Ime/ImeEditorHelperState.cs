@@ -1,35 +1,51 @@
-// Stand-in for ImeEditorHelperState of the maker's library (Infragistics.Windows.Ime), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's shared IME library (Infragistics.Windows.Ime), written for this project from its callers.
 
 namespace Infragistics.Windows.Ime
 {
+	/// <summary>
+	/// The IME state of an editor: whether an IME composition is in progress. The editor's presenter starts and ends the composition
+	/// from the text composition events.
+	/// </summary>
 	public class ImeEditorHelperState
 	{
-		public ImeEditorHelperState() { throw new NotImplementedException(); }
-		public bool IsInComposition { get; }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a state with no composition in progress.
+		/// </summary>
+		public ImeEditorHelperState()
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns whether an IME composition is in progress.
+		/// </summary>
+		public bool IsInComposition { get; private set; }
+
+		#endregion //Properties
+
+		#region Methods
+
+		/// <summary>
+		/// Records that an IME composition ended (its text was committed or cancelled).
+		/// </summary>
+		public void EndComposition()
+		{
+			this.IsInComposition = false;
+		}
+
+		/// <summary>
+		/// Records that an IME composition started.
+		/// </summary>
+		public void StartComposition()
+		{
+			this.IsInComposition = true;
+		}
+
+		#endregion //Methods
 	}
 }

@@ -1,35 +1,13 @@
-// Stand-in for UltraLicense of the maker's library (Infragistics.Windows.Licensing), written for this project from its callers.
-using System;
-using System.Collections.Generic;
+// Stand-in for the maker's licensing library (Infragistics.Windows.Licensing), written for this project from its callers.
 using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Windows.Licensing
 {
-	public class UltraLicense : License
+	/// <summary>
+	/// The kind of license the maker's controls would be granted. No instance is ever made: <see cref="UltraLicenseProvider"/>
+	/// grants no license, since no license key exists for this build.
+	/// </summary>
+	public abstract class UltraLicense : License
 	{
-		public override string LicenseKey { get; }
-		public override void Dispose() { throw new NotImplementedException(); }
 	}
 }

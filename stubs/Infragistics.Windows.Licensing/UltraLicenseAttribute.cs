@@ -1,34 +1,34 @@
-// Stand-in for UltraLicenseAttribute of the maker's library (Infragistics.Windows.Licensing), written for this project from its callers.
+// Stand-in for the maker's licensing library (Infragistics.Windows.Licensing), written for this project from its callers.
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Windows.Licensing
 {
+	/// <summary>
+	/// Names the licensed product of a control class; <see cref="UltraLicenseProvider"/> names it when it refuses a license.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
 	public class UltraLicenseAttribute : Attribute
 	{
-		public UltraLicenseAttribute(string productName) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates the attribute for the given product.
+		/// </summary>
+		/// <param name="productName">The name of the licensed product.</param>
+		public UltraLicenseAttribute(string productName)
+		{
+			this.ProductName = productName;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the name of the licensed product.
+		/// </summary>
+		public string ProductName { get; private set; }
+
+		#endregion //Properties
 	}
 }

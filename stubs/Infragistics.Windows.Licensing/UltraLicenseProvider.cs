@@ -1,34 +1,36 @@
-// Stand-in for UltraLicenseProvider of the maker's library (Infragistics.Windows.Licensing), written for this project from its callers.
+// Stand-in for the maker's licensing library (Infragistics.Windows.Licensing), written for this project from its callers.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Windows.Licensing
 {
+	/// <summary>
+	/// The license provider of the maker's controls. This stand-in always refuses: no license key exists and none is made,
+	/// so <see cref="LicenseManager.Validate(Type, object)"/> fails as it would for an unlicensed user.
+	/// </summary>
 	public class UltraLicenseProvider : LicenseProvider
 	{
-		public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) { throw new NotImplementedException(); }
+		/// <summary>
+		/// Refuses the license: throws a <see cref="LicenseException"/> when <paramref name="allowExceptions"/> is true, otherwise returns null.
+		/// </summary>
+		/// <param name="context">The licensing context.</param>
+		/// <param name="type">The type for which the license is requested.</param>
+		/// <param name="instance">The object for which the license is requested, may be null.</param>
+		/// <param name="allowExceptions">True to throw a <see cref="LicenseException"/> when no license is granted.</param>
+		/// <returns>Always null.</returns>
+		public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
+		{
+			if (allowExceptions)
+			{
+				string productName = type != null ? type.Name : null;
+				UltraLicenseAttribute attribute = type != null ? (UltraLicenseAttribute)Attribute.GetCustomAttribute(type, typeof(UltraLicenseAttribute)) : null;
+				if (attribute != null && !string.IsNullOrEmpty(attribute.ProductName))
+					productName = attribute.ProductName;
+
+				throw new LicenseException(type, instance, string.Format("No license is granted for {0}: no license key exists for this build.", productName));
+			}
+
+			return null;
+		}
 	}
 }

@@ -1,34 +1,25 @@
-// Stand-in for ThemeManager of the maker's library (Infragistics.Windows.Themes), written for this project from its callers.
+// Stand-in for the maker's theming library (Infragistics.Windows.Themes), written for this project from its callers.
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
 
 namespace Infragistics.Windows.Themes
 {
+	/// <summary>
+	/// Registers the maker's controls for theming.
+	/// </summary>
 	public static class ThemeManager
 	{
-		public static void RegisterControl(Type controlType) { throw new NotImplementedException(); }
+		/// <summary>
+		/// Registers a control type for theming. This stand-in has no themes of its own: a control's default style comes from
+		/// its assembly's themes/generic.xaml (ThemeInfo), found through its DefaultStyleKey, so there is nothing more to record.
+		/// </summary>
+		/// <param name="controlType">A type derived from <see cref="FrameworkElement"/>.</param>
+		public static void RegisterControl(Type controlType)
+		{
+			CoreUtilities.ValidateNotNull(controlType, "controlType");
+
+			if (!typeof(FrameworkElement).IsAssignableFrom(controlType))
+				throw new ArgumentException("The type must derive from FrameworkElement.", "controlType");
+		}
 	}
 }

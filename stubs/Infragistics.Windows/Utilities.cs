@@ -1,34 +1,39 @@
-// Stand-in for Utilities of the maker's library (Infragistics.Windows), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
+// Stand-in for the maker's shared WPF library (Infragistics.Windows), written for this project from its callers.
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Windows
 {
+	/// <summary>
+	/// Helpers about the device a visual is shown on.
+	/// </summary>
 	public static class Utilities
 	{
-		public static Matrix GetDeviceMatrix(bool arg1, Visual visual) { throw new NotImplementedException(); }
+		#region Methods
+
+		#region GetDeviceMatrix
+
+		/// <summary>
+		/// Returns the transform between device-independent units and device pixels of the visual's presentation source,
+		/// or the identity matrix when the visual is not shown in one.
+		/// </summary>
+		/// <param name="toDevice">True for the transform from device-independent units to device pixels, false for the reverse.</param>
+		/// <param name="visual">The visual.</param>
+		public static Matrix GetDeviceMatrix(bool toDevice, Visual visual)
+		{
+			CoreUtilities.ValidateNotNull(visual, "visual");
+
+			PresentationSource source = PresentationSource.FromVisual(visual);
+			CompositionTarget target = source != null ? source.CompositionTarget : null;
+
+			if (target == null)
+				return Matrix.Identity;
+
+			return toDevice ? target.TransformToDevice : target.TransformFromDevice;
+		}
+
+		#endregion //GetDeviceMatrix
+
+		#endregion //Methods
 	}
 }

@@ -1,36 +1,24 @@
-// Stand-in for KnownBoxes of the maker's library (Infragistics), written for this project from its callers.
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
+// Stand-in for the maker's shared WPF library (Infragistics), written for this project from its callers.
 
 namespace Infragistics
 {
+	/// <summary>
+	/// Shared boxed values, so that frequently used values are not boxed again each time.
+	/// </summary>
 	public static class KnownBoxes
 	{
-		public static readonly object FalseBox;
-		public static readonly object TrueBox;
+		#region Fields
+
+		/// <summary>
+		/// A boxed <b>false</b>.
+		/// </summary>
+		public static readonly object FalseBox = false;
+
+		/// <summary>
+		/// A boxed <b>true</b>.
+		/// </summary>
+		public static readonly object TrueBox = true;
+
+		#endregion //Fields
 	}
 }

@@ -440,7 +440,7 @@ namespace Infragistics.Controls.Editors
 
             // Insert a paragraph at the caret position
             //
-            document.InsertParagraph(caretDocumentOffset, out exceptionMessage);
+            document.InsertParagraph(documentOffset, out exceptionMessage);
 
             //// Another call having to do with undo/redo caret logic
             if (string.IsNullOrEmpty(exceptionMessage))
@@ -497,7 +497,7 @@ namespace Infragistics.Controls.Editors
 
             string exceptionMessage = string.Empty;
 
-            document.InsertText(caretDocumentOffset.Offset, text, out exceptionMessage, mergedSettings, runStyleId, null == characterSettings);
+            document.InsertText(documentOffset, text, out exceptionMessage, mergedSettings, runStyleId, null == characterSettings);
 
             //// Another call having to do with undo/redo caret logic
             if (string.IsNullOrEmpty(exceptionMessage))
@@ -605,7 +605,7 @@ namespace Infragistics.Controls.Editors
 
             string exceptionMessage = string.Empty;
 
-            document.ReplaceContents(span, text, out exceptionMessage, false, false);
+            document.ReplaceContents(new DocumentSpan(span.Start, spanLength), text, out exceptionMessage, false, false);
 
             //// Another call having to do with undo/redo caret logic
             if (string.IsNullOrEmpty(exceptionMessage))

@@ -1,33 +1,43 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
 using System.Windows.Automation.Peers;
-using Infragistics.Collections;
-using Infragistics.Controls;
 using Infragistics.Controls.Editors;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.AutomationPeers
 {
+	/// <summary>
+	/// Exposes a <see cref="XamRichTextEditor"/> to UI Automation as a document.
+	/// </summary>
 	internal class XamRichTextEditorAutomationPeer : FrameworkElementAutomationPeer
 	{
-		public XamRichTextEditorAutomationPeer(XamRichTextEditor owner) : base(owner) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Initializes a new instance of the XamRichTextEditorAutomationPeer class for the given editor.
+		/// </summary>
+		public XamRichTextEditorAutomationPeer(XamRichTextEditor owner)
+			: base(owner)
+		{
+		}
+
+		#endregion //Constructor
+
+		#region Base Class Overrides
+
+		/// <summary>
+		/// Returns the control type of the editor: a document.
+		/// </summary>
+		protected override AutomationControlType GetAutomationControlTypeCore()
+		{
+			return AutomationControlType.Document;
+		}
+
+		/// <summary>
+		/// Returns the class name of the editor.
+		/// </summary>
+		protected override string GetClassNameCore()
+		{
+			return typeof(XamRichTextEditor).Name;
+		}
+
+		#endregion //Base Class Overrides
 	}
 }

@@ -1,33 +1,39 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the <see cref="XamRichTextEditor.ActiveDocumentViewChanged"/> event.
+	/// </summary>
 	public class ActiveDocumentViewChangedEventArgs : EventArgs
 	{
-		public ActiveDocumentViewChangedEventArgs(RichDocumentView oldView, RichDocumentView newView) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="ActiveDocumentViewChangedEventArgs"/> class.
+		/// </summary>
+		/// <param name="oldView">The view that was active before the change, or null.</param>
+		/// <param name="newView">The view that is active now, or null.</param>
+		public ActiveDocumentViewChangedEventArgs(RichDocumentView oldView, RichDocumentView newView)
+		{
+			this.OldView = oldView;
+			this.NewView = newView;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the view that was active before the change, or null if there was none.
+		/// </summary>
+		public RichDocumentView OldView { get; private set; }
+
+		/// <summary>
+		/// Returns the view that is active now, or null if there is none.
+		/// </summary>
+		public RichDocumentView NewView { get; private set; }
+
+		#endregion //Properties
 	}
 }

@@ -1,33 +1,19 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
-
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Creates the adornment generator of one adornment layer for a <see cref="RichDocumentView"/>.
+	/// </summary>
 	internal abstract class AdornmentGeneratorProvider
 	{
+		#region Methods
+
+		/// <summary>
+		/// Creates a generator that puts its adornments on the layer of the given view's text area.
+		/// </summary>
+		/// <param name="documentView">The view whose text area shows the adornments.</param>
+		/// <returns>The new generator.</returns>
 		public abstract RichTextAdornmentGeneratorBase CreateAdornmentGenerator(RichDocumentView documentView);
+
+		#endregion //Methods
 	}
 }

@@ -1,35 +1,24 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
-
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Identifies where the <see cref="Caret"/> is shown when its document offset lies where a line wraps, so that the same offset
+	/// is both the end of one line and the start of the next.
+	/// </summary>
 	internal enum CaretPixelLocationOverrideMode
 	{
+		/// <summary>
+		/// The caret is shown where the layout places the offset by default.
+		/// </summary>
 		None,
+
+		/// <summary>
+		/// The caret is shown at the start of the line that follows the wrap (the caret was moved to the start of a line).
+		/// </summary>
 		StartOfLine,
+
+		/// <summary>
+		/// The caret is shown at the end of the line before the wrap (the caret was moved to the end of a line).
+		/// </summary>
 		EndOfLine
 	}
 }

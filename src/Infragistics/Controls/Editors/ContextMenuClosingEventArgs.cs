@@ -1,33 +1,33 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
 using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the <see cref="XamRichTextEditor.ContextMenuClosing"/> event, raised when the editor's context menu closes.
+	/// </summary>
 	public class ContextMenuClosingEventArgs : EventArgs
 	{
-		public ContextMenuClosingEventArgs(XamContextMenu contextMenu) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="ContextMenuClosingEventArgs"/> class.
+		/// </summary>
+		/// <param name="contextMenu">The context menu that is closing.</param>
+		public ContextMenuClosingEventArgs(XamContextMenu contextMenu)
+		{
+			this.ContextMenu = contextMenu;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the context menu that is closing.
+		/// </summary>
+		public XamContextMenu ContextMenu { get; private set; }
+
+		#endregion //Properties
 	}
 }

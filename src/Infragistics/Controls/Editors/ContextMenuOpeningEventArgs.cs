@@ -1,33 +1,37 @@
-using System;
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
 using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the <see cref="XamRichTextEditor.ContextMenuOpening"/> event, raised before the editor's context menu opens.
+	/// </summary>
+	/// <remarks>
+	/// Handlers may add, remove or change the items of the <see cref="ContextMenu"/>, or set <see cref="CancelEventArgs.Cancel"/> to
+	/// true to keep the menu from opening.
+	/// </remarks>
 	public class ContextMenuOpeningEventArgs : CancelEventArgs
 	{
-		public ContextMenuOpeningEventArgs(XamContextMenu contextMenu) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="ContextMenuOpeningEventArgs"/> class.
+		/// </summary>
+		/// <param name="contextMenu">The context menu that is about to open.</param>
+		public ContextMenuOpeningEventArgs(XamContextMenu contextMenu)
+		{
+			this.ContextMenu = contextMenu;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the context menu that is about to open.
+		/// </summary>
+		public XamContextMenu ContextMenu { get; private set; }
+
+		#endregion //Properties
 	}
 }

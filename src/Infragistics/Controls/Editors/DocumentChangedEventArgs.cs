@@ -1,33 +1,41 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
 using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the <see cref="XamRichTextEditor.DocumentChanged"/> event, raised when the editor's
+	/// <see cref="XamRichTextEditor.Document"/> is replaced by another document.
+	/// </summary>
 	public class DocumentChangedEventArgs : EventArgs
 	{
-		public DocumentChangedEventArgs(RichTextDocument oldDocument, RichTextDocument newDocument) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="DocumentChangedEventArgs"/> class.
+		/// </summary>
+		/// <param name="oldDocument">The document the editor showed before, or null.</param>
+		/// <param name="newDocument">The document the editor shows now, or null.</param>
+		public DocumentChangedEventArgs(RichTextDocument oldDocument, RichTextDocument newDocument)
+		{
+			this.OldDocument = oldDocument;
+			this.NewDocument = newDocument;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the document the editor showed before the change, or null.
+		/// </summary>
+		public RichTextDocument OldDocument { get; private set; }
+
+		/// <summary>
+		/// Returns the document the editor shows now, or null.
+		/// </summary>
+		public RichTextDocument NewDocument { get; private set; }
+
+		#endregion //Properties
 	}
 }

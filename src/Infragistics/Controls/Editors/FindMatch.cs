@@ -1,33 +1,32 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
 using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// A span of the document that matches a search; the editor highlights the spans in <see cref="FindReplaceManager.HighlightMatches"/>.
+	/// </summary>
 	internal class FindMatch
 	{
-		public DocumentSpan Span { get; }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a match for the specified span of the document.
+		/// </summary>
+		/// <param name="span">The span of the document that matched.</param>
+		internal FindMatch(DocumentSpan span)
+		{
+			this.Span = span;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the span of the document that matched.
+		/// </summary>
+		public DocumentSpan Span { get; private set; }
+
+		#endregion //Properties
 	}
 }

@@ -1,32 +1,21 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the <see cref="RichDocumentView.LayoutChanged"/> event, raised each time the layout of a view's text area was updated (after the view scrolled, was resized or its lines changed).
+	/// </summary>
 	public class RichDocumentViewLayoutChangedEventArgs : EventArgs
 	{
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="RichDocumentViewLayoutChangedEventArgs"/> class.
+		/// </summary>
+		public RichDocumentViewLayoutChangedEventArgs()
+		{
+		}
+
+		#endregion //Constructor
 	}
 }

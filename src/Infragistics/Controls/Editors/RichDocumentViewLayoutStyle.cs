@@ -1,33 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
-
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Identifies how a <see cref="RichDocumentView"/> lays out its document.
+	/// </summary>
 	public enum RichDocumentViewLayoutStyle
 	{
+		/// <summary>
+		/// The document is laid out as one continuous flow whose lines wrap at the width of the view, without pages.
+		/// </summary>
 		WebLayout
 	}
 }

@@ -1,35 +1,23 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
-
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Identifies the position of a <see cref="RichDocumentView"/> within the <see cref="XamRichTextEditor"/>.
+	/// </summary>
 	public enum RichDocumentViewLocation
 	{
+		/// <summary>
+		/// The view fills the editor (the editor is not split).
+		/// </summary>
 		Center,
+
+		/// <summary>
+		/// The view is the upper one of a split editor.
+		/// </summary>
 		Upper,
+
+		/// <summary>
+		/// The view is the lower one of a split editor.
+		/// </summary>
 		Lower
 	}
 }

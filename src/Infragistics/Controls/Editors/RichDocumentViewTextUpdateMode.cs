@@ -1,34 +1,18 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
-
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Determines whether typed text is inserted at the caret or replaces the characters after it.
+	/// </summary>
 	public enum RichDocumentViewTextUpdateMode
 	{
+		/// <summary>
+		/// Typed text is inserted at the caret.
+		/// </summary>
 		Insert,
+
+		/// <summary>
+		/// Typed text replaces the characters that follow the caret.
+		/// </summary>
 		Overwrite
 	}
 }

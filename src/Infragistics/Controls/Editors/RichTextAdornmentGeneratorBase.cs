@@ -1,39 +1,132 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
 using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Base class of the objects that create and update the adornments (caret, selection, edit glyphs) of one
+	/// <see cref="AdornmentLayer"/> of a <see cref="RichDocumentView"/>'s text area.
+	/// </summary>
+	/// <remarks>
+	/// A generator may be created before the view's text area exists; its <see cref="AdornmentLayer"/> is then null until
+	/// <see cref="OnTextAreaInitialized"/> is called.
+	/// </remarks>
 	internal abstract class RichTextAdornmentGeneratorBase
 	{
-		protected RichTextAdornmentGeneratorBase(RichDocumentView documentView, AdornmentLayerInfo layerInfo) { throw new NotImplementedException(); }
-		protected RichDocumentView DocumentView { get; }
-		protected XamRichTextEditor RichTextEditor { get; }
-		protected AdornmentLayer AdornmentLayer { get; }
-		protected internal virtual void OnRefreshAdornments() { throw new NotImplementedException(); }
-		protected internal virtual void OnTextAreaInitialized() { throw new NotImplementedException(); }
-		protected internal virtual void OnUnloaded() { throw new NotImplementedException(); }
+		#region Member Variables
+
+		private readonly AdornmentLayerInfo _layerInfo;
+		private AdornmentLayer _adornmentLayer;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		/// <summary>
+		/// Creates a generator for the given layer of the view's text area.
+		/// </summary>
+		/// <param name="documentView">The view whose text area shows the adornments.</param>
+		/// <param name="layerInfo">The layer that shows the adornments.</param>
+		protected RichTextAdornmentGeneratorBase(RichDocumentView documentView, AdornmentLayerInfo layerInfo)
+		{
+			CoreUtilities.ValidateNotNull(documentView, "documentView");
+			CoreUtilities.ValidateNotNull(layerInfo, "layerInfo");
+
+			this.DocumentView = documentView;
+			this.RichTextEditor = documentView.RichTextEditor;
+			this._layerInfo = layerInfo;
+
+			this.ConnectToAdornmentLayer();
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		#region AdornmentLayer
+
+		/// <summary>
+		/// Gets the layer on which the adornments are shown, or null while the view has no text area.
+		/// </summary>
+		protected AdornmentLayer AdornmentLayer
+		{
+			get { return this._adornmentLayer; }
+		}
+
+		#endregion //AdornmentLayer
+
+		#region DocumentView
+
+		/// <summary>
+		/// Gets the view whose adornments this instance generates.
+		/// </summary>
+		protected RichDocumentView DocumentView { get; private set; }
+
+		#endregion //DocumentView
+
+		#region RichTextEditor
+
+		/// <summary>
+		/// Gets the editor that owns the view.
+		/// </summary>
+		protected XamRichTextEditor RichTextEditor { get; private set; }
+
+		#endregion //RichTextEditor
+
+		#endregion //Properties
+
+		#region Methods
+
+		#region OnRefreshAdornments
+
+		/// <summary>
+		/// Invoked after a layout pass of the text area that followed an invalidation of the layer; updates the adornments.
+		/// </summary>
+		protected internal abstract void OnRefreshAdornments();
+
+		#endregion //OnRefreshAdornments
+
+		#region OnTextAreaInitialized
+
+		/// <summary>
+		/// Invoked when the view's text area has been loaded; connects the generator to its layer on that text area.
+		/// </summary>
+		protected internal virtual void OnTextAreaInitialized()
+		{
+			this.ConnectToAdornmentLayer();
+		}
+
+		#endregion //OnTextAreaInitialized
+
+		#region OnUnloaded
+
+		/// <summary>
+		/// Invoked when the view drops the generator; removes the adornments and unhooks events.
+		/// </summary>
+		protected internal abstract void OnUnloaded();
+
+		#endregion //OnUnloaded
+
+		#region ConnectToAdornmentLayer
+
+		private void ConnectToAdornmentLayer()
+		{
+			RichDocumentView documentView = this.DocumentView;
+			RichDocumentViewTextArea textArea = documentView.HasPresenter ? documentView.Presenter.TextArea : null;
+
+			if (textArea == null)
+				return;
+
+			AdornmentLayer layer = textArea.AdornmentLayersManager.GetAdornmentLayer(this._layerInfo);
+
+			if (layer == null)
+				return;
+
+			this._adornmentLayer = layer;
+			layer.Generator = this;
+		}
+
+		#endregion //ConnectToAdornmentLayer
+
+		#endregion //Methods
 	}
 }

@@ -1,33 +1,48 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// A command source that runs a <see cref="RichTextEditorCommand"/> of its <see cref="CommandType"/>; the editor's context menu
+	/// attaches one to each of its command items (Commanding.Command) with the editor as the parameter.
+	/// </summary>
 	internal class RichTextEditorCommandSource : CommandSource
 	{
+		#region Member Variables
+
+		private RichTextEditorCommand _command;
+
+		#endregion //Member Variables
+
+		#region Properties
+
+		#region Command
+
+		/// <summary>
+		/// Returns the <see cref="RichTextEditorCommand"/> of the source's <see cref="CommandType"/>.
+		/// </summary>
+		public override ICommand Command
+		{
+			get
+			{
+				if (this._command == null || this._command.CommandType != this.CommandType)
+					this._command = new RichTextEditorCommand(this.CommandType);
+
+				return this._command;
+			}
+		}
+
+		#endregion //Command
+
+		#region CommandType
+
+		/// <summary>
+		/// Gets or sets the action of the command the source runs.
+		/// </summary>
 		public RichTextEditorCommandType CommandType { get; set; }
+
+		#endregion //CommandType
+
+		#endregion //Properties
 	}
 }

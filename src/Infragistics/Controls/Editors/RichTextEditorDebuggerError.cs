@@ -1,33 +1,13 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
-
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Levels of the messages the editor logs to an attached debugger (see RichTextEditorUtilities.LogDebuggerError).
+	/// </summary>
 	internal static class RichTextEditorDebuggerError
 	{
+		/// <summary>
+		/// A problem while displaying a <see cref="RichDocumentView"/> (for example caret layout information that is not available).
+		/// </summary>
 		public const int RichTextViewDisplay = 0;
 	}
 }

@@ -1,33 +1,32 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the SelectionChanged events of the <see cref="XamRichTextEditor"/> and the <see cref="RichDocumentView"/>.
+	/// </summary>
 	public class RichTextSelectionChangedEventArgs : EventArgs
 	{
-		public RichTextSelectionChangedEventArgs(RichDocumentView documentView) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="RichTextSelectionChangedEventArgs"/> class.
+		/// </summary>
+		/// <param name="documentView">The view whose selection changed.</param>
+		public RichTextSelectionChangedEventArgs(RichDocumentView documentView)
+		{
+			this.DocumentView = documentView;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the view whose selection changed; its <see cref="RichDocumentView.Selection"/> holds the new selection.
+		/// </summary>
+		public RichDocumentView DocumentView { get; private set; }
+
+		#endregion //Properties
 	}
 }

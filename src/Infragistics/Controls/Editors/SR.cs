@@ -12,7 +12,8 @@ namespace Infragistics.Controls.Editors
 	{
 		#region Member variables
 
-		private static readonly ResourceManager _resourceManager = new ResourceManager("Infragistics.Controls.Editors.Strings", typeof(SR).Assembly);
+		// Read straight from the embedded resource: a ResourceManager would read the assembly's attributes, which names WPF's ThemeInfo.
+		private static readonly ResourceSet _resources = new ResourceSet(typeof(SR).Assembly.GetManifestResourceStream("Infragistics.Controls.Editors.Strings.resources"));
 
 		#endregion //Member variables
 
@@ -35,7 +36,7 @@ namespace Infragistics.Controls.Editors
 		}
 
 		/// <summary>
-		/// Gets the string for the passed in name in the passed in culture (the current UI culture when null), formatted with the passed in arguments.
+		/// Gets the string for the passed in name, formatted with the passed in arguments in the passed in culture (the current culture when null).
 		/// </summary>
 		/// <exception cref="ArgumentException">Name is null or empty string, or the string for name cannot be found.</exception>
 		internal static string GetString(CultureInfo culture, string name, params object[] args)
@@ -43,7 +44,7 @@ namespace Infragistics.Controls.Editors
 			if (string.IsNullOrEmpty(name))
 				throw new ArgumentException("The resource name cannot be null or empty.", "name");
 
-			string value = ResourceCustomizerLocator.Customizer.GetCustomizedString(name) ?? _resourceManager.GetString(name, culture);
+			string value = ResourceCustomizerLocator.Customizer.GetCustomizedString(name) ?? _resources.GetString(name);
 
 			if (value == null)
 				throw new ArgumentException(string.Format("The resource string '{0}' cannot be found.", name), "name");
@@ -83,7 +84,7 @@ namespace Infragistics.Controls.Editors
 			if (string.IsNullOrEmpty(name))
 				throw new ArgumentException("The resource name cannot be null or empty.", "name");
 
-			object value = (object)ResourceCustomizerLocator.Customizer.GetCustomizedString(name) ?? _resourceManager.GetObject(name, culture);
+			object value = (object)ResourceCustomizerLocator.Customizer.GetCustomizedString(name) ?? _resources.GetObject(name);
 
 			if (value == null)
 				throw new ArgumentException(string.Format("The resource object '{0}' cannot be found.", name), "name");

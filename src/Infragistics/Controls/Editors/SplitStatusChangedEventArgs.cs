@@ -1,33 +1,40 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the <see cref="XamRichTextEditor.SplitStatusChanged"/> event, raised when the editor is split into two views
+	/// or joined back into one.
+	/// </summary>
 	public class SplitStatusChangedEventArgs : EventArgs
 	{
-		public SplitStatusChangedEventArgs(bool oldValue, bool newValue) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="SplitStatusChangedEventArgs"/> class.
+		/// </summary>
+		/// <param name="oldValue">Whether the editor was split before the change.</param>
+		/// <param name="newValue">Whether the editor is split now.</param>
+		public SplitStatusChangedEventArgs(bool oldValue, bool newValue)
+		{
+			this.OldValue = oldValue;
+			this.NewValue = newValue;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns whether the editor was split before the change.
+		/// </summary>
+		public bool OldValue { get; private set; }
+
+		/// <summary>
+		/// Returns whether the editor is split now.
+		/// </summary>
+		public bool NewValue { get; private set; }
+
+		#endregion //Properties
 	}
 }

@@ -1,33 +1,32 @@
 using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// Event arguments for the <see cref="XamRichTextEditor.ViewLoaded"/> and <see cref="XamRichTextEditor.ViewUnloaded"/> events.
+	/// </summary>
 	public class ViewEventArgs : EventArgs
 	{
-		public ViewEventArgs(RichDocumentView view) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a new instance of the <see cref="ViewEventArgs"/> class.
+		/// </summary>
+		/// <param name="view">The view that was loaded or unloaded.</param>
+		public ViewEventArgs(RichDocumentView view)
+		{
+			this.View = view;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Returns the view that was loaded or unloaded.
+		/// </summary>
+		public RichDocumentView View { get; private set; }
+
+		#endregion //Properties
 	}
 }

@@ -1,33 +1,25 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
 using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
 using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors.Primitives;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors
 {
+	/// <summary>
+	/// A read-only, observable view of the lines a <see cref="LayoutProvider"/> currently shows; it follows the provider's own
+	/// line collection and raises its change notifications.
+	/// </summary>
 	internal class VisibleLineCollection : ReadOnlyObservableCollection<LineElementProxy>
 	{
-		internal VisibleLineCollection(ObservableCollectionExtended<LineElementProxy> lines) : base(lines) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates a read-only view over the specified lines.
+		/// </summary>
+		/// <param name="lines">The collection of visible lines that the layout provider maintains.</param>
+		internal VisibleLineCollection(ObservableCollectionExtended<LineElementProxy> lines)
+			: base(lines)
+		{
+		}
+
+		#endregion //Constructor
 	}
 }

@@ -1,32 +1,86 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors.Primitives
 {
+	/// <summary>
+	/// Draws the border, underline and strikethrough segments that a content host's <see cref="LayoutProvider"/> collects
+	/// while it creates the content (<see cref="Editors.LayoutProvider.BorderElementProxysHorizontal"/>,
+	/// <see cref="Editors.LayoutProvider.BorderElementProxysVertical"/> and <see cref="Editors.LayoutProvider.UnderlineStrikethroughElementProxys"/>).
+	/// The host re-renders it after each measure.
+	/// </summary>
 	internal class BorderRenderingSurface : FrameworkElement
 	{
+		#region Member Variables
+
+		private readonly IContentElementHost _host;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal BorderRenderingSurface(IContentElementHost host)
+		{
+			CoreUtilities.ValidateNotNull(host, "host");
+
+			this._host = host;
+			this.IsHitTestVisible = false;
+		}
+
+		#endregion //Constructor
+
+		#region Base Class Overrides
+
+		#region MeasureOverride
+
+		/// <summary>
+		/// Takes the space offered (the segments are drawn wherever they lie).
+		/// </summary>
+		protected override Size MeasureOverride(Size availableSize)
+		{
+			return new Size(
+				double.IsInfinity(availableSize.Width) ? 0 : availableSize.Width,
+				double.IsInfinity(availableSize.Height) ? 0 : availableSize.Height);
+		}
+
+		#endregion //MeasureOverride
+
+		#region OnRender
+
+		/// <summary>
+		/// Draws the segments of the host's layout provider.
+		/// </summary>
+		protected override void OnRender(DrawingContext drawingContext)
+		{
+			LayoutProvider layoutProvider = this._host.LayoutProvider;
+
+			if (layoutProvider == null)
+				return;
+
+			// The segments are in text area coordinates; a clipping host sits at its block's position, so shift them into its space.
+			// Lines (and so their underlines) already use the clipped block's relative X.
+			double offsetX = 0;
+			double offsetY = 0;
+			ContentElementClippingHost clippingHost = this._host as ContentElementClippingHost;
+
+			if (clippingHost != null)
+			{
+				offsetX = -clippingHost.LayoutBlock.OverallOffsetX.LogicalPixels;
+				offsetY = layoutProvider.DocumentView.VerticalViewOffset - clippingHost.LayoutBlock.OverallOffsetY.LogicalPixels;
+			}
+
+			foreach (BorderElementProxy proxy in layoutProvider.BorderElementProxysHorizontal)
+				proxy.Draw(drawingContext, offsetX, offsetY, true);
+
+			foreach (BorderElementProxy proxy in layoutProvider.BorderElementProxysVertical)
+				proxy.Draw(drawingContext, offsetX, offsetY, true);
+
+			foreach (BorderElementProxy proxy in layoutProvider.UnderlineStrikethroughElementProxys)
+				proxy.Draw(drawingContext, 0, offsetY, false);
+		}
+
+		#endregion //OnRender
+
+		#endregion //Base Class Overrides
 	}
 }

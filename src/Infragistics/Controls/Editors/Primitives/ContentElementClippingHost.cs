@@ -1,42 +1,96 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
 using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors.Primitives
 {
-	internal class ContentElementClippingHost : Panel, IContentElementHost
+	/// <summary>
+	/// Hosts the content of a layout block whose content is clipped to its bounds (for example a table cell). The parent
+	/// <see cref="LayoutProvider"/> creates it with a child provider, sizes, clips and positions it.
+	/// </summary>
+	internal class ContentElementClippingHost : ContentElementHostBase
 	{
-		internal ContentElementClippingHost(ILayoutBlock layoutBlock) { throw new NotImplementedException(); }
-		internal ILayoutBlock LayoutBlock { get; }
-		internal void Initialize(LayoutProvider layoutProvider) { throw new NotImplementedException(); }
-		LayoutPlane IContentElementHost.LayoutPlane { get { throw new NotImplementedException(); } }
-		LayoutProvider IContentElementHost.LayoutProvider { get { throw new NotImplementedException(); } }
-		void IContentElementHost.AddChild(Visual child) { throw new NotImplementedException(); }
-		void IContentElementHost.InsertChild(int index, Visual child) { throw new NotImplementedException(); }
-		void IContentElementHost.RemoveChild(DependencyObject child) { throw new NotImplementedException(); }
-		void IContentElementHost.ClearChildren() { throw new NotImplementedException(); }
-		IEnumerable<Visual> IContentElementHost.GetLineVisuals() { throw new NotImplementedException(); }
+		#region Member Variables
+
+		private LayoutProvider _layoutProvider;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal ContentElementClippingHost(ILayoutBlock layoutBlock)
+		{
+			CoreUtilities.ValidateNotNull(layoutBlock, "layoutBlock");
+
+			this.LayoutBlock = layoutBlock;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		#region LayoutBlock
+
+		/// <summary>
+		/// Gets the layout block whose content the host shows.
+		/// </summary>
+		internal ILayoutBlock LayoutBlock { get; private set; }
+
+		#endregion //LayoutBlock
+
+		#region LayoutPlane
+
+		/// <summary>
+		/// Gets the layout plane of the host's layout provider.
+		/// </summary>
+		public override LayoutPlane LayoutPlane
+		{
+			get { return this._layoutProvider != null ? this._layoutProvider.LayoutPlane : LayoutPlane.Middle; }
+		}
+
+		#endregion //LayoutPlane
+
+		#region LayoutProvider
+
+		/// <summary>
+		/// Gets the child layout provider given to <see cref="Initialize"/>.
+		/// </summary>
+		public override LayoutProvider LayoutProvider
+		{
+			get { return this._layoutProvider; }
+		}
+
+		#endregion //LayoutProvider
+
+		#endregion //Properties
+
+		#region Methods
+
+		#region GetLayoutProviderForMeasure
+
+		/// <summary>
+		/// Returns the child layout provider.
+		/// </summary>
+		protected override LayoutProvider GetLayoutProviderForMeasure()
+		{
+			return this._layoutProvider;
+		}
+
+		#endregion //GetLayoutProviderForMeasure
+
+		#region Initialize
+
+		/// <summary>
+		/// Sets the layout provider that creates the host's content.
+		/// </summary>
+		internal void Initialize(LayoutProvider layoutProvider)
+		{
+			CoreUtilities.ValidateNotNull(layoutProvider, "layoutProvider");
+
+			this._layoutProvider = layoutProvider;
+			this.InvalidateMeasure();
+		}
+
+		#endregion //Initialize
+
+		#endregion //Methods
 	}
 }

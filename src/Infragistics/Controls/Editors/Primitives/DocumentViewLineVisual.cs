@@ -1,34 +1,30 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors.Primitives
 {
+	/// <summary>
+	/// The visual that renders one line of the document; its <see cref="LineElementProxy"/> draws into it and positions it.
+	/// </summary>
 	internal class DocumentViewLineVisual : DrawingVisual
 	{
-		internal DocumentViewLineVisual(LineElementProxy lineElementProxy) { throw new NotImplementedException(); }
-		internal LineElementProxy LineElementProxy { get; }
+		#region Constructor
+
+		internal DocumentViewLineVisual(LineElementProxy lineElementProxy)
+		{
+			CoreUtilities.ValidateNotNull(lineElementProxy, "lineElementProxy");
+
+			this.LineElementProxy = lineElementProxy;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Gets the line that this visual renders.
+		/// </summary>
+		internal LineElementProxy LineElementProxy { get; private set; }
+
+		#endregion //Properties
 	}
 }

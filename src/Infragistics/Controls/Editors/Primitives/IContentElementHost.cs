@@ -1,39 +1,48 @@
-using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
 using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors.Primitives
 {
+	/// <summary>
+	/// An element that hosts the rendered content (line visuals, images, borders, shading) of one <see cref="LayoutProvider"/>.
+	/// </summary>
 	internal interface IContentElementHost
 	{
+		/// <summary>
+		/// Gets the layout plane whose content the host shows.
+		/// </summary>
 		LayoutPlane LayoutPlane { get; }
+
+		/// <summary>
+		/// Gets the layout provider that creates the host's content, or null while it has none.
+		/// </summary>
 		LayoutProvider LayoutProvider { get; }
+
+		/// <summary>
+		/// Adds a visual above the existing content.
+		/// </summary>
 		void AddChild(Visual child);
+
+		/// <summary>
+		/// Inserts a visual at the given position of the content (0 is the bottom).
+		/// </summary>
 		void InsertChild(int index, Visual child);
+
+		/// <summary>
+		/// Removes a visual added with <see cref="AddChild"/> or <see cref="InsertChild"/>; does nothing for other objects.
+		/// </summary>
 		void RemoveChild(DependencyObject child);
+
+		/// <summary>
+		/// Removes all content.
+		/// </summary>
 		void ClearChildren();
+
+		/// <summary>
+		/// Returns the visuals the host shows, bottom to top.
+		/// </summary>
 		IEnumerable<Visual> GetLineVisuals();
 	}
 }

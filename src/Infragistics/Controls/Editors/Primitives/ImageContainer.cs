@@ -1,33 +1,35 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors.Primitives
 {
+	/// <summary>
+	/// A panel that shows an image of the document. An image is shown by two containers: the outer one takes the image's outer
+	/// area in the line, the inner one (the clipping host) is sized and moved to the image's crop area and clips the image to it.
+	/// <see cref="ImageLayoutNodeBinder"/> keeps their sizes and transforms in step with the image's layout node.
+	/// </summary>
 	internal class ImageContainer : Grid
 	{
-		internal ImageContainer(bool arg1) { throw new NotImplementedException(); }
+		#region Constructor
+
+		/// <summary>
+		/// Creates an image container.
+		/// </summary>
+		/// <param name="isClippingHost">True for the inner container, which clips the image to the crop area.</param>
+		internal ImageContainer(bool isClippingHost)
+		{
+			this.IsClippingHost = isClippingHost;
+			this.ClipToBounds = isClippingHost;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		/// <summary>
+		/// Gets whether this container clips the image to the crop area.
+		/// </summary>
+		internal bool IsClippingHost { get; private set; }
+
+		#endregion //Properties
 	}
 }

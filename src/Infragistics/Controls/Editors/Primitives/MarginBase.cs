@@ -1,32 +1,40 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
-using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
-using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors.Primitives
 {
-	internal class MarginBase
+	/// <summary>
+	/// Base class of the margins shown beside a view's text area (held by <see cref="RichDocumentView.BuiltInMargins"/>); the view's
+	/// <see cref="RichDocumentViewPresenter"/> docks each margin on the side given by its <see cref="Placement"/>.
+	/// </summary>
+	internal abstract class MarginBase : Control
 	{
+		#region Constructor
+
+		/// <summary>
+		/// Initializes a margin docked on the given side of the text area.
+		/// </summary>
+		protected MarginBase(Dock placement)
+		{
+			this.Placement = placement;
+		}
+
+		#endregion //Constructor
+
+		#region Properties
+
+		#region Placement
+
+		/// <summary>
+		/// Returns the side of the text area on which the margin is shown.
+		/// </summary>
+		internal Dock Placement
+		{
+			get;
+			private set;
+		}
+
+		#endregion //Placement
+
+		#endregion //Properties
 	}
 }

@@ -1,32 +1,72 @@
-using System;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
+using System.Windows.Data;
 using System.Windows.Media;
-using System.Collections.ObjectModel;
-using System.Windows.Automation.Peers;
-using Infragistics.AutomationPeers;
-using Infragistics.Collections;
-using Infragistics.Controls;
-using Infragistics.Controls.Editors;
-using Infragistics.Controls.Menus;
-using Infragistics.Controls.Primitives;
 using Infragistics.Documents.RichText;
-using Infragistics.Documents.RichText.Serialization;
-using Infragistics.Shared;
-using Infragistics.Undo;
-using Infragistics.Windows;
-using Infragistics.Windows.Helpers;
-using Infragistics.Windows.Ime;
-using Infragistics.Windows.Internal;
-using Infragistics.Windows.Licensing;
-using Infragistics.Windows.Themes;
 
 namespace Infragistics.Controls.Editors.Primitives
 {
-	internal class RichTextCaretPresenter : Control
+	/// <summary>
+	/// The visual of a view's caret: a thin filled bar placed by the caret adornment. Its colour is the editor's
+	/// <see cref="XamRichTextEditor.CaretColor"/>, or the foreground when that colour is automatic.
+	/// </summary>
+	public class RichTextCaretPresenter : Control
 	{
+		#region Dependency Properties
+
+		// Follows the CaretColor of the editor that hosts the caret.
+		private static readonly DependencyProperty CaretColorProperty = DependencyProperty.Register("CaretColor",
+			typeof(ColorInfo), typeof(RichTextCaretPresenter),
+			new PropertyMetadata(null, OnCaretColorChanged));
+
+		#endregion //Dependency Properties
+
+		#region Constructor
+
+		static RichTextCaretPresenter()
+		{
+			DefaultStyleKeyProperty.OverrideMetadata(typeof(RichTextCaretPresenter), new FrameworkPropertyMetadata(typeof(RichTextCaretPresenter)));
+			FocusableProperty.OverrideMetadata(typeof(RichTextCaretPresenter), new FrameworkPropertyMetadata(false));
+			IsHitTestVisibleProperty.OverrideMetadata(typeof(RichTextCaretPresenter), new FrameworkPropertyMetadata(false));
+		}
+
+		internal RichTextCaretPresenter()
+		{
+			this.SetBinding(CaretColorProperty, new Binding
+			{
+				Path = new PropertyPath(XamRichTextEditor.CaretColorProperty),
+				RelativeSource = new RelativeSource(RelativeSourceMode.FindAncestor, typeof(XamRichTextEditor), 1),
+				Mode = BindingMode.OneWay,
+			});
+		}
+
+		#endregion //Constructor
+
+		#region Methods
+
+		#region OnCaretColorChanged
+
+		private static void OnCaretColorChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			RichTextCaretPresenter presenter = (RichTextCaretPresenter)d;
+			ColorInfo colorInfo = e.NewValue as ColorInfo;
+			Color? color = colorInfo != null ? colorInfo.Color : null;
+
+			if (color.HasValue)
+			{
+				SolidColorBrush brush = new SolidColorBrush(color.Value);
+				brush.Freeze();
+				presenter.Background = brush;
+			}
+			else
+			{
+				// Automatic: the default style paints the caret with the foreground.
+				presenter.ClearValue(Control.BackgroundProperty);
+			}
+		}
+
+		#endregion //OnCaretColorChanged
+
+		#endregion //Methods
 	}
 }

@@ -289,7 +289,7 @@ namespace Infragistics.Controls.Editors
                             if (this.DocumentView.GetIsDocumentOffsetAfterParagraphMark(selection.Start))
                             {
                                 int prevLine = Math.Max(0, selection.Start - 1);
-                                selection.SetRange(prevLine, 0);
+                                selection.SetRange(prevLine, prevLine);
                             }
                             selection.MoveToEndOfLine();
                         }
@@ -675,7 +675,7 @@ namespace Infragistics.Controls.Editors
 		//		private void PerformListIndentOutdent(bool isShiftPressed, Selection selection)
 
 		
-		private void PerformParagraphIndentOutdent(bool isShiftPressed, Selection selection)
+		internal void PerformParagraphIndentOutdent(bool isShiftPressed, Selection selection)
 		{
 			RichDocumentView documentView = this.DocumentView;
 			ViewSelectionManager selectionManager = documentView.SelectionManager;
@@ -718,7 +718,7 @@ namespace Infragistics.Controls.Editors
 			// We need to make sure that the lineIndex we are going to use to scroll the selection start back
 			// into the view is still valid.  It should always be, but we use min here just as a safety precaution
 			// in case something unexpected happened.
-			lineIndex = Math.Min(lineIndex, ((ParagraphLayoutNode)paragraph).LineCount);
+			lineIndex = Math.Min(lineIndex, ((ParagraphLayoutNode)paragraph).LineCount - 1);
 			line = ((ParagraphLayoutNode)paragraph).GetLineAtIndex(lineIndex);
 			int lineStartDocFilePosition = RichTextEditorUtilities.GetDocumentOffsetOfRichTextLine(line, (ParagraphLayoutNode)paragraph);
 
