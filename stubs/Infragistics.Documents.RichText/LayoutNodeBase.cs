@@ -134,21 +134,6 @@ namespace Infragistics.Documents.RichText
 			return this.Bottom >= viewPort.Top && this.Top <= viewPort.Bottom;
 		}
 
-		/// <summary>
-		/// Returns the nearest ancestor-or-self layout node of the given type.
-		/// </summary>
-		internal T GetAncestorOrSelf<T>() where T : LayoutNodeBase
-		{
-			for (LayoutNodeBase node = this; node != null; node = node.ParentNode)
-			{
-				T typed = node as T;
-				if (typed != null)
-					return typed;
-			}
-
-			return null;
-		}
-
 		#endregion //Methods
 	}
 }

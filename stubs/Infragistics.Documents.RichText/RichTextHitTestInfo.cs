@@ -16,7 +16,6 @@ namespace Infragistics.Documents.RichText
 		private RichTextHitTestResultArea _hitTestArea;
 		private RichTextHitTestResult[] _hits;
 		private Point _textAreaPoint;
-		private Point _layoutPoint;
 		private int _documentOffset;
 		private ParagraphLayoutNode _paragraphLayoutNode;
 		private TableLayoutNode _tableLayoutNode;
@@ -136,14 +135,6 @@ namespace Infragistics.Documents.RichText
 			get { return this._tableCellLayoutNode != null ? this._tableCellLayoutNode.DocumentNode as TableCellNode : null; }
 		}
 
-		/// <summary>
-		/// The point in layout coordinates.
-		/// </summary>
-		internal Point LayoutPoint
-		{
-			get { return this._layoutPoint; }
-		}
-
 		#endregion //Properties
 
 		#region Methods
@@ -201,8 +192,8 @@ namespace Infragistics.Documents.RichText
 			CaretLayoutInfo? caret = this._layoutManager.GetCaretLayoutFromDocumentOffset(documentOffset, null, LayoutManagerBase.CaretContext.Default);
 			if (caret != null)
 			{
-				this._layoutPoint = caret.Value.OverallTopLeftCaretPoint;
-				this._textAreaPoint = new Point(this._layoutPoint.X, this._layoutPoint.Y - verticalViewOffset);
+				Point layoutPoint = caret.Value.OverallTopLeftCaretPoint;
+				this._textAreaPoint = new Point(layoutPoint.X, layoutPoint.Y - verticalViewOffset);
 			}
 		}
 
@@ -252,7 +243,6 @@ namespace Infragistics.Documents.RichText
 			this._hitTestArea = RichTextHitTestResultArea.None;
 			this._hits = null;
 			this._documentOffset = 0;
-			this._layoutPoint = default(Point);
 			this._textAreaPoint = default(Point);
 			this._paragraphLayoutNode = null;
 			this._tableLayoutNode = null;
@@ -281,7 +271,6 @@ namespace Infragistics.Documents.RichText
 		private void UpdateFromPoint(Point layoutPoint, Point textAreaPoint, bool includeAllOverlappingHits)
 		{
 			this.Reset();
-			this._layoutPoint = layoutPoint;
 			this._textAreaPoint = textAreaPoint;
 
 			if (this._layoutManager == null)

@@ -1,5 +1,4 @@
 // Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;

@@ -441,15 +441,12 @@ namespace Infragistics.Documents.RichText
 			}
 
 			int caretOffset = spans.Min(s => s.Start);
-			bool deleted = this.ModifySelectedContent(spans.OrderByDescending(s => s.Start), span =>
+			this.ModifySelectedContent(spans.OrderByDescending(s => s.Start), span =>
 			{
 				string cancelMessage;
 				this._document.DeleteContents(span, out cancelMessage);
 				return cancelMessage;
 			}, false, () => this.CollapseTo(caretOffset));
-
-			if (deleted)
-				this.RaiseChanges();
 		}
 
 		#endregion //DeleteSelectionOrSpan
@@ -601,12 +598,11 @@ namespace Infragistics.Documents.RichText
 
 		// Applies the change to each item between the owner's OnSelectionModifyingSelectedContent and OnSelectionModifiedSelectedContent
 		// (which wrap it in an undo transaction); the first cancel message is the error. onSuccess runs before the owner is told.
-		// Returns true when every change succeeded.
-		private bool ModifySelectedContent<T>(IEnumerable<T> items, Func<T, string> change, bool preserveSelection = true, Action onSuccess = null)
+		private void ModifySelectedContent<T>(IEnumerable<T> items, Func<T, string> change, bool preserveSelection = true, Action onSuccess = null)
 		{
 			List<T> list = items.ToList();
 			if (list.Count == 0)
-				return false;
+				return;
 
 			if (this._owner != null)
 				this._owner.OnSelectionModifyingSelectedContent();
@@ -629,6 +625,7 @@ namespace Infragistics.Documents.RichText
 				{
 					this.EnsureCurrent();
 					onSuccess();
+					this.RaiseChanges();
 				}
 
 				completed = true;
@@ -638,8 +635,6 @@ namespace Infragistics.Documents.RichText
 				if (this._owner != null)
 					this._owner.OnSelectionModifiedSelectedContent(completed ? error : (error ?? "The content could not be changed."), preserveSelection);
 			}
-
-			return error == null;
 		}
 
 		#endregion //ModifySelectedContent

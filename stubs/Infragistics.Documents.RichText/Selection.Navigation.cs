@@ -335,41 +335,6 @@ namespace Infragistics.Documents.RichText
 
 		#endregion //GetCharacterKind
 
-		#region GetLineAtOffset
-
-		// Finds the line holding the offset. At a wrap the offset ends one line and starts the next: the line nearer the
-		// caret as the owner displays it is taken (the later line when that is unknown).
-		private bool TryGetLineAtOffset(int offset, out LineInfo lineInfo)
-		{
-			lineInfo = default(LineInfo);
-			ParagraphLayoutNode paragraph = this._layoutManager != null ? this._layoutManager.GetParagraphAtDocumentOffset(offset) : null;
-			if (paragraph == null)
-				return false;
-
-			List<LineInfo> lines = this.GetLines(paragraph);
-			if (lines.Count == 0)
-				return false;
-
-			List<LineInfo> candidates = lines.Where(l => l.Start <= offset && offset <= l.End).ToList();
-			if (candidates.Count == 0)
-			{
-				lineInfo = offset < lines[0].Start ? lines[0] : lines[lines.Count - 1];
-				return true;
-			}
-
-			lineInfo = candidates[candidates.Count - 1];
-			double caretY = this._owner != null ? this._owner.CaretOverallOffsetY : double.NaN;
-			if (candidates.Count > 1 && double.IsNaN(caretY) == false && double.IsInfinity(caretY) == false &&
-				GetDistance(candidates[0], caretY) < GetDistance(lineInfo, caretY))
-			{
-				lineInfo = candidates[0];
-			}
-
-			return true;
-		}
-
-		#endregion //GetLineAtOffset
-
 		#region GetDistance
 
 		// The vertical distance from y to the line (0 when y lies within it).
@@ -686,25 +651,6 @@ namespace Infragistics.Documents.RichText
 
 		#endregion //SnapToCaretOffset
 
-		#region TryGetCaretLine
-
-		// A stand-in line for an offset outside paragraphs (a row-end mark): where the caret is shown there.
-		private bool TryGetCaretLine(int offset, out LineInfo lineInfo)
-		{
-			lineInfo = default(LineInfo);
-			CaretLayoutInfo? caret = this._layoutManager.GetCaretLayoutFromDocumentOffset(offset, null, LayoutManagerBase.CaretContext.Default);
-			if (caret == null)
-				return false;
-
-			lineInfo.Index = -1;
-			lineInfo.Start = lineInfo.End = offset;
-			lineInfo.Top = caret.Value.OverallTopLeftCaretPoint.Y;
-			lineInfo.Height = caret.Value.CaretHeight;
-			return true;
-		}
-
-		#endregion //TryGetCaretLine
-
 		#region TryFindLineInOtherParagraph
 
 		// Looks below (or above) the current line, at the preferred horizontal position, for the nearest line of another
@@ -743,6 +689,60 @@ namespace Infragistics.Documents.RichText
 		}
 
 		#endregion //TryFindLineInOtherParagraph
+
+		#region TryGetCaretLine
+
+		// A stand-in line for an offset outside paragraphs (a row-end mark): where the caret is shown there.
+		private bool TryGetCaretLine(int offset, out LineInfo lineInfo)
+		{
+			lineInfo = default(LineInfo);
+			CaretLayoutInfo? caret = this._layoutManager.GetCaretLayoutFromDocumentOffset(offset, null, LayoutManagerBase.CaretContext.Default);
+			if (caret == null)
+				return false;
+
+			lineInfo.Index = -1;
+			lineInfo.Start = lineInfo.End = offset;
+			lineInfo.Top = caret.Value.OverallTopLeftCaretPoint.Y;
+			lineInfo.Height = caret.Value.CaretHeight;
+			return true;
+		}
+
+		#endregion //TryGetCaretLine
+
+		#region TryGetLineAtOffset
+
+		// Finds the line holding the offset. At a wrap the offset ends one line and starts the next: the line nearer the
+		// caret as the owner displays it is taken (the later line when that is unknown).
+		private bool TryGetLineAtOffset(int offset, out LineInfo lineInfo)
+		{
+			lineInfo = default(LineInfo);
+			ParagraphLayoutNode paragraph = this._layoutManager != null ? this._layoutManager.GetParagraphAtDocumentOffset(offset) : null;
+			if (paragraph == null)
+				return false;
+
+			List<LineInfo> lines = this.GetLines(paragraph);
+			if (lines.Count == 0)
+				return false;
+
+			List<LineInfo> candidates = lines.Where(l => l.Start <= offset && offset <= l.End).ToList();
+			if (candidates.Count == 0)
+			{
+				lineInfo = offset < lines[0].Start ? lines[0] : lines[lines.Count - 1];
+				return true;
+			}
+
+			lineInfo = candidates[candidates.Count - 1];
+			double caretY = this._owner != null ? this._owner.CaretOverallOffsetY : double.NaN;
+			if (candidates.Count > 1 && double.IsNaN(caretY) == false && double.IsInfinity(caretY) == false &&
+				GetDistance(candidates[0], caretY) < GetDistance(lineInfo, caretY))
+			{
+				lineInfo = candidates[0];
+			}
+
+			return true;
+		}
+
+		#endregion //TryGetLineAtOffset
 
 		#endregion //Private Methods
 	}

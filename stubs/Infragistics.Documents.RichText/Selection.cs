@@ -700,7 +700,7 @@ namespace Infragistics.Documents.RichText
 		{
 			RichTextDocumentVersion version = offset.Version;
 			RichTextDocumentVersion current = this._document.CurrentVersion;
-			return version != null && current != null && (version == current || version.Version == current.Version);
+			return version != null && current != null && (version == current || (version.Version == current.Version && current.IsCompatibleWith(version)));
 		}
 
 		#endregion //IsCurrent

@@ -44,12 +44,6 @@ namespace Infragistics.Documents.RichText
 		/// <summary>The right edge of the row's last cell.</summary>
 		internal double CellsRight { get; private set; }
 
-		/// <summary>The layout of the row's table.</summary>
-		internal TableLayoutNode Table
-		{
-			get { return this.ParentNode as TableLayoutNode; }
-		}
-
 		#endregion //Properties
 
 		#region Methods

@@ -245,10 +245,11 @@ namespace Infragistics.Controls.Editors
 					selection.MoveToStartOfLine();
 					break;
 				case RichTextEditorCommandType.MoveToEndOfLine:
-					if (selection.Length > 0)
+					bool collapsed = selection.Length > 0;
+					if (collapsed)
 						selection.Collapse(SelectionCollapseDirection.BeforeCaretPosition);
 
-					if (documentView.GetIsDocumentOffsetAfterParagraphMark(selection.Start))
+					if (collapsed && documentView.GetIsDocumentOffsetAfterParagraphMark(selection.Start))
 					{
 						int previousOffset = System.Math.Max(0, selection.Start - 1);
 						selection.SetRange(previousOffset, previousOffset);

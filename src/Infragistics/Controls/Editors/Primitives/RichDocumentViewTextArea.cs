@@ -258,10 +258,6 @@ namespace Infragistics.Controls.Editors.Primitives
 				documentView.RichTextEditor == null || documentView.Document == null)
 				return;
 
-			// The root layout provider of the text plane is not LayoutProvider's "primary" one (that needs LayoutPlane.Final),
-			// so the scroll bar ranges are brought up to date here, once the text area has its new size.
-			documentView.ScrollManager.UpdateScrollBarRanges();
-
 			this._adornmentLayersManager.RefreshPendingLayers();
 
 			documentView.RaiseLayoutChanged(new RichDocumentViewLayoutChangedEventArgs());

@@ -283,10 +283,11 @@ namespace Infragistics.Controls.Editors
                         }
                         else
                         {
-                            if (selection.Length > 0)
+                            bool collapsed = selection.Length > 0;
+                            if (collapsed)
                                 selection.Collapse(SelectionCollapseDirection.BeforeCaretPosition);
                             
-                            if (this.DocumentView.GetIsDocumentOffsetAfterParagraphMark(selection.Start))
+                            if (collapsed && this.DocumentView.GetIsDocumentOffsetAfterParagraphMark(selection.Start))
                             {
                                 int prevLine = Math.Max(0, selection.Start - 1);
                                 selection.SetRange(prevLine, prevLine);

@@ -329,7 +329,7 @@ namespace Infragistics.Controls.Editors
 
 		private Boolean IsPrimaryLayoutProvider
 		{
-			get { return this.IsRootLayoutProvider && this.LayoutPlane == LayoutPlane.Final; }
+			get { return this.IsRootLayoutProvider && this.LayoutPlane == LayoutPlane.Middle; }
 		}
 		#endregion // IsPrimaryLayoutProvider
 
