@@ -1,11 +1,12 @@
 // Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
+using System.Collections.Generic;
 
 namespace Infragistics.Documents.RichText
 {
 	/// <summary>
-	/// One laid-out line of a block, made of <see cref="RichTextLineContent"/> items.
+	/// One laid-out line of a block, made of <see cref="RichTextLineContent"/> items (enumerated left to right).
 	/// </summary>
-	public interface IRichTextLine
+	public interface IRichTextLine : IEnumerable<RichTextLineContent>
 	{
 		/// <summary>
 		/// Returns the top of the line relative to the content top of its block (<see cref="ILayoutBlock.ContentOverallOffsetY"/>).

@@ -8,7 +8,7 @@ namespace Infragistics.Documents.RichText
 	/// A line of a paragraph: its content items in left to right order, its vertical metrics and the range of document offsets it
 	/// covers (relative to the start of the paragraph). Enumerating it gives its content items.
 	/// </summary>
-	internal sealed class RichTextLine : IRichTextLine, IEnumerable<RichTextLineContent>
+	internal sealed class RichTextLine : IRichTextLine
 	{
 		#region Member Variables
 
@@ -88,12 +88,6 @@ namespace Infragistics.Documents.RichText
 		}
 
 		#endregion //IRichTextLine Members
-
-		/// <summary>The content items in left to right order.</summary>
-		internal List<RichTextLineContent> Contents
-		{
-			get { return this._contents; }
-		}
 
 		/// <summary>The top of the line relative to the content top of its paragraph.</summary>
 		internal double Top { get; set; }

@@ -141,7 +141,7 @@ namespace Infragistics.Controls.Editors
 
 		private static void BuildLineContent(LineElementProxy proxy)
 		{
-			foreach (RichTextLineContent lineContent in GetLineContents(proxy.RichTextLine))
+			foreach (RichTextLineContent lineContent in proxy.RichTextLine)
 				proxy.AddLineContent(lineContent);
 
 			proxy.FinalizeContent();
@@ -164,48 +164,6 @@ namespace Infragistics.Controls.Editors
 		}
 
 		#endregion //GetIsLineInViewPort
-
-		#region GetLineContents
-
-		private static IEnumerable<RichTextLineContent> GetLineContents(IRichTextLine line)
-		{
-			// IRichTextLine offers only an indexer, without a count: the engine's own lines expose their items directly,
-			// others are read until the index runs past the end.
-			RichTextLine engineLine = line as RichTextLine;
-
-			if (engineLine != null)
-				return engineLine.Contents;
-
-			return GetLineContentsByIndex(line);
-		}
-
-		private static IEnumerable<RichTextLineContent> GetLineContentsByIndex(IRichTextLine line)
-		{
-			RichTextLineContent content;
-
-			for (int i = 0; TryGetLineContent(line, i, out content); i++)
-				yield return content;
-		}
-
-		private static bool TryGetLineContent(IRichTextLine line, int index, out RichTextLineContent content)
-		{
-			try
-			{
-				content = line[index];
-			}
-			catch (ArgumentOutOfRangeException)
-			{
-				content = null;
-			}
-			catch (IndexOutOfRangeException)
-			{
-				content = null;
-			}
-
-			return content != null;
-		}
-
-		#endregion //GetLineContents
 
 		#endregion //Methods
 
