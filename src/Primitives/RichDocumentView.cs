@@ -2014,6 +2014,7 @@ namespace Infragistics.Controls.Editors
         {
             // Note: LayoutManager still holds onto old document until we run through the tree in the next line.
             this.DisposeLayoutProviders();
+            if ( this._layoutManager != null ) this._layoutManager.PropertyChanged -= LayoutManager_PropertyChanged;
             this._layoutManager = null;
 
             this.ClearCaretLayoutInfoCache();

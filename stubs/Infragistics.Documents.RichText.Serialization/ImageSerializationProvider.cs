@@ -54,12 +54,6 @@ namespace Infragistics.Documents.RichText.Serialization
 			encoder.Save(stream);
 		}
 
-		internal override RichTextDocument Load(Stream stream)
-		{
-			BitmapDecoder decoder = BitmapDecoder.Create(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
-			return decoder.Frames.Count > 0 ? CreateDocument(decoder.Frames[0]) : new RichTextDocument();
-		}
-
 		internal override object CreateClipboardValue(RichTextDocument fragment)
 		{
 			return FindBitmap(fragment.RootNode);

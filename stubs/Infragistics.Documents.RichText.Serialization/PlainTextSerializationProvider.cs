@@ -47,21 +47,17 @@ namespace Infragistics.Documents.RichText.Serialization
 			stream.Write(bytes, 0, bytes.Length);
 		}
 
-		internal override RichTextDocument Load(Stream stream)
-		{
-			using (StreamReader reader = new StreamReader(stream, Encoding.UTF8, true, 4096, true))
-				return CreateDocument(reader.ReadToEnd());
-		}
-
 		internal override object CreateClipboardValue(RichTextDocument fragment)
 		{
-			return GetText(fragment);
+			// An empty text would hide the other formats of the fragment (an image) from a paste.
+			string text = GetText(fragment);
+			return text.Length > 0 ? text : null;
 		}
 
 		internal override RichTextDocument CreateDocumentFromClipboardValue(object value)
 		{
 			string text = value as string;
-			return text != null ? CreateDocument(text) : null;
+			return string.IsNullOrEmpty(text) ? null : CreateDocument(text);
 		}
 
 		/// <summary>

@@ -21,9 +21,6 @@ namespace Infragistics.Documents.RichText.Serialization
 		/// <summary>Writes the document or fragment to the stream.</summary>
 		internal abstract void Save(RichTextDocument fragment, Stream stream);
 
-		/// <summary>Reads a document from the stream.</summary>
-		internal abstract RichTextDocument Load(Stream stream);
-
 		/// <summary>Returns the value put on the clipboard for the fragment, or null when the fragment holds nothing of this format.</summary>
 		internal abstract object CreateClipboardValue(RichTextDocument fragment);
 

@@ -60,11 +60,6 @@ namespace Infragistics.Documents.RichText
 			get { return this._logicalPixels * PointsPerInch / PixelsPerInch; }
 		}
 
-		internal double Inches
-		{
-			get { return this._logicalPixels / PixelsPerInch; }
-		}
-
 		/// <summary>
 		/// Returns the horizontal padding of a layout: its content starts this far from its left edge.
 		/// </summary>

@@ -21,7 +21,7 @@ namespace Infragistics.Documents.RichText
 		private const double GridlineTolerance = 3;
 		private const double RowEdgeTolerance = 3;
 		private const double CellSelectionZoneWidth = 6;
-		private const double ColumnSelectionZoneHeight = 8;
+		private const double ColumnSelectionZoneHeight = 4;
 		private const double ResizeHandleSize = 8;
 
 		private readonly MetricsProvider _metricsProvider;
@@ -490,13 +490,12 @@ namespace Infragistics.Documents.RichText
 		/// Lays out a sequence of block nodes (paragraphs and tables) one below the other and returns their total height.
 		/// </summary>
 		/// <param name="children">The document nodes.</param>
-		/// <param name="parentBlock">The block that contains them (null at the top level).</param>
-		/// <param name="parentNode">The layout node that receives them as child nodes (null at the top level).</param>
+		/// <param name="parentNode">The block that contains them and receives them as child nodes (null at the top level).</param>
 		/// <param name="left">The left edge of the blocks.</param>
 		/// <param name="top">The top edge of the first block.</param>
 		/// <param name="width">The available width (positive infinity: no wrapping).</param>
 		/// <param name="offset">The document offset of the first node; returned past the last one.</param>
-		internal double LayoutBlocks(IList<NodeBase> children, ILayoutBlock parentBlock, LayoutNodeBase parentNode, double left, double top, double width, ref int offset)
+		internal double LayoutBlocks(IList<NodeBase> children, LayoutNodeBase parentNode, double left, double top, double width, ref int offset)
 		{
 			List<LayoutNodeBase> target = parentNode != null ? parentNode.ChildNodesInternal : this._blocks;
 			double y = top;
@@ -509,7 +508,7 @@ namespace Infragistics.Documents.RichText
 				if (paragraphNode != null)
 				{
 					ParagraphLayoutNode paragraph = this.GetLayoutNode(paragraphNode, () => new ParagraphLayoutNode(this, paragraphNode));
-					y += paragraph.Layout(paragraphNode, left, y, width, parentBlock, parentNode, left, start);
+					y += paragraph.Layout(paragraphNode, left, y, width, parentNode, start);
 					this._paragraphs.Add(paragraph);
 					this._contentRight = Math.Max(this._contentRight, paragraph.LinesRight);
 					target.Add(paragraph);
@@ -520,8 +519,8 @@ namespace Infragistics.Documents.RichText
 					if (tableNode != null)
 					{
 						TableLayoutNode table = this.GetLayoutNode(tableNode, () => new TableLayoutNode(this, tableNode));
-						y += table.Layout(tableNode, left, y, width, parentBlock, parentNode, ref offset);
-						this._contentRight = Math.Max(this._contentRight, table.Right + TableRowLayoutNode.RowEndAreaWidth);
+						y += table.Layout(tableNode, left, y, width, parentNode, ref offset);
+						this._contentRight = Math.Max(this._contentRight, table.Right + TableRowLayoutNode.RowEndCaretWidth);
 						target.Add(table);
 					}
 				}
@@ -559,13 +558,13 @@ namespace Infragistics.Documents.RichText
 		#region SetLayoutExtent
 
 		/// <summary>
-		/// Sets the extent of the layout made by <see cref="LayoutDocument"/>: its height, and its width from the right edge of its
-		/// widest content plus the given padding.
+		/// Sets the extent of the layout made by <see cref="LayoutDocument"/>: its height, and its width to the right edge of its
+		/// widest visible content (so that content that fits the target width never asks for a horizontal scroll bar).
 		/// </summary>
-		internal void SetLayoutExtent(double height, double paddingX)
+		internal void SetLayoutExtent(double height)
 		{
 			this._layoutHeight = height;
-			this._layoutWidth = this._contentRight + paddingX;
+			this._layoutWidth = this._contentRight;
 		}
 
 		#endregion //SetLayoutExtent
@@ -846,7 +845,8 @@ namespace Infragistics.Documents.RichText
 
 			if (point.X >= table.Right && point.X <= table.Right + ResizeHandleSize && point.Y >= table.Bottom && point.Y <= table.Bottom + ResizeHandleSize)
 			{
-				hits.Add(new RichTextHitTestResult(RichTextHitTestResultArea.ResizeRectangle, table));
+				// Reported on the last row, so that a selection drag over the handle has a row to extend to (the table follows from it).
+				hits.Add(new RichTextHitTestResult(RichTextHitTestResultArea.ResizeRectangle, table.GetRowAtIndex(table.ChildNodesInternal.Count - 1)));
 				return true;
 			}
 

@@ -101,12 +101,6 @@ namespace Infragistics.Documents.RichText
 			get { return this.Top + this.Height; }
 		}
 
-		/// <summary>The node's rectangle in layout coordinates.</summary>
-		internal Rect Bounds
-		{
-			get { return new Rect(this.Left, this.Top, System.Math.Max(0, this.Width), System.Math.Max(0, this.Height)); }
-		}
-
 		#endregion //Internal Properties
 
 		#endregion //Properties

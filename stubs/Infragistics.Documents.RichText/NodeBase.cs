@@ -123,15 +123,6 @@ namespace Infragistics.Documents.RichText
 			}
 		}
 
-		internal NodeBase NextSibling
-		{
-			get
-			{
-				int index = this.IndexInParent;
-				return index >= 0 && index < this._parent._children.Count - 1 ? this._parent._children[index + 1] : null;
-			}
-		}
-
 		#endregion //Properties
 
 		#region Methods

@@ -1,5 +1,6 @@
 // Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 
 namespace Infragistics.Documents.RichText
@@ -7,16 +8,15 @@ namespace Infragistics.Documents.RichText
 	/// <summary>
 	/// The layout of a paragraph: a block of lines. The block spans the width available to the paragraph; its content starts after
 	/// the spacing before and ends before the spacing after. Line contents are positioned relative to the block's left edge (indents
-	/// included), lines relative to the content top.
+	/// included), lines relative to the content top (<see cref="OverallOffsetY"/> and <see cref="BlockLayoutNodeBase.ContentOverallOffsetY"/>
+	/// both give it, so the spacing before lies above the first line's offset).
 	/// </summary>
-	public class ParagraphLayoutNode : LayoutNodeBase, ILayoutBlock, ILayoutNodeWithLines
+	public class ParagraphLayoutNode : BlockLayoutNodeBase, ILayoutNodeWithLines
 	{
 		#region Member Variables
 
 		private List<RichTextLine> _lines = new List<RichTextLine>();
 		private ParagraphSettings _settings = new ParagraphSettings();
-		private ILayoutBlock _parentBlock;
-		private double _relativeOffsetX;
 		private double _spacingBefore;
 		private double _spacingAfter;
 		private double _contentHeight;
@@ -41,7 +41,11 @@ namespace Infragistics.Documents.RichText
 		/// </summary>
 		public Extent RelativeOffsetX
 		{
-			get { return Extent.FromLogicalPixels(this._relativeOffsetX); }
+			get
+			{
+				ILayoutBlock parent = this.ParentBlock;
+				return Extent.FromLogicalPixels(this.Left - (parent != null ? parent.ContentOverallOffsetX.LogicalPixels : 0));
+			}
 		}
 
 		/// <summary>
@@ -53,17 +57,33 @@ namespace Infragistics.Documents.RichText
 		}
 
 		/// <summary>
-		/// Returns the top edge of the paragraph's block (the spacing before included).
+		/// Returns the top of the paragraph's first line (after the spacing before), from which its lines' offsets count.
 		/// </summary>
-		public Extent OverallOffsetY
+		public override Extent OverallOffsetY
 		{
-			get { return Extent.FromLogicalPixels(this.Top); }
+			get { return Extent.FromLogicalPixels(this.ContentTop); }
+		}
+
+		/// <summary>
+		/// Returns the borders of the paragraph, or null.
+		/// </summary>
+		public override BlockNodeBorders Borders
+		{
+			get { return this._settings.Borders; }
+		}
+
+		/// <summary>
+		/// Returns the shading of the paragraph, or null.
+		/// </summary>
+		public override Shading? Shading
+		{
+			get { return this._settings.Shading; }
 		}
 
 		/// <summary>
 		/// Returns the number of lines.
 		/// </summary>
-		public int LineCount
+		public override int LineCount
 		{
 			get { return this._lines.Count; }
 		}
@@ -85,7 +105,7 @@ namespace Infragistics.Documents.RichText
 		}
 
 		/// <summary>The top of the first line in layout coordinates.</summary>
-		internal double ContentTop
+		internal override double ContentTop
 		{
 			get { return this.Top + this._spacingBefore; }
 		}
@@ -143,11 +163,9 @@ namespace Infragistics.Documents.RichText
 		/// <summary>
 		/// Lays the paragraph out in the given width and returns its height.
 		/// </summary>
-		internal double Layout(ParagraphNode paragraph, double left, double top, double width, ILayoutBlock parentBlock, LayoutNodeBase parentNode, double parentContentLeft, int startOffset)
+		internal double Layout(ParagraphNode paragraph, double left, double top, double width, LayoutNodeBase parentNode, int startOffset)
 		{
-			this._parentBlock = parentBlock;
 			this.ParentNode = parentNode;
-			this._relativeOffsetX = left - parentContentLeft;
 			this._settings = paragraph.SettingsResolved;
 			this._spacingBefore = GetNonNegative(this._settings.SpacingBefore);
 			this._spacingAfter = GetNonNegative(this._settings.SpacingAfter);
@@ -238,80 +256,27 @@ namespace Infragistics.Documents.RichText
 			return extent != null ? System.Math.Max(0, extent.Value.LogicalPixels) : 0;
 		}
 
-		private Rect GetContentRect()
-		{
-			double indent = this._settings.LeftIndent != null ? System.Math.Max(0, this._settings.LeftIndent.Value.LogicalPixels) : 0;
-			indent = System.Math.Min(indent, System.Math.Max(0, this.Width));
-			return new Rect(this.Left + indent, this.ContentTop, System.Math.Max(0, this.Width - indent), this._contentHeight);
-		}
-
 		#endregion //Private Methods
 
 		#endregion //Methods
 
-		#region ILayoutBlock Members
+		#region Block Overrides
 
-		ILayoutBlock ILayoutBlock.ParentBlock
+		/// <summary>The paragraph's lines less its left indent: the rectangle of its borders and shading.</summary>
+		internal override Rect DecorationRect
 		{
-			get { return this._parentBlock; }
+			get
+			{
+				double indent = this._settings.LeftIndent != null ? System.Math.Max(0, this._settings.LeftIndent.Value.LogicalPixels) : 0;
+				indent = System.Math.Min(indent, System.Math.Max(0, this.Width));
+				return new Rect(this.Left + indent, this.ContentTop, System.Math.Max(0, this.Width - indent), this._contentHeight);
+			}
 		}
 
-		Extent ILayoutBlock.OverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.Left); }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.Left); }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetY
-		{
-			get { return Extent.FromLogicalPixels(this.ContentTop); }
-		}
-
-		Rect? ILayoutBlock.OverallRect
-		{
-			get { return this.Bounds; }
-		}
-
-		Rect? ILayoutBlock.BorderRect
-		{
-			get { return this.GetContentRect(); }
-		}
-
-		Rect? ILayoutBlock.ShadingRect
-		{
-			get { return this.GetContentRect(); }
-		}
-
-		BlockNodeBorders ILayoutBlock.Borders
-		{
-			get { return this._settings.Borders; }
-		}
-
-		Shading? ILayoutBlock.Shading
-		{
-			get { return this._settings.Shading; }
-		}
-
-		bool ILayoutBlock.IsContentClipped
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.IsDropCap
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.HasChildBlocks
-		{
-			get { return false; }
-		}
-
-		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset)
+		/// <summary>
+		/// Returns the line that holds the document offset (the second line at the boundary of two wrapped lines), or null.
+		/// </summary>
+		public override IRichTextLine GetLineAtDocumentOffset(int documentOffset)
 		{
 			int? start = this.GetCurrentStartOffset();
 			if (start == null)
@@ -324,7 +289,11 @@ namespace Infragistics.Documents.RichText
 			return this.GetLineAtRelativeOffset(relativeOffset, false);
 		}
 
-		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark)
+		/// <summary>
+		/// Returns the rectangle of a line of the paragraph in layout coordinates, from its first content after the list number
+		/// to its last content (the paragraph mark only when <paramref name="includeParagraphMark"/> is true).
+		/// </summary>
+		public override Rect? GetLineBounds(IRichTextLine line, bool includeParagraphMark)
 		{
 			RichTextLine richTextLine = line as RichTextLine;
 			if (richTextLine == null || this._lines.Contains(richTextLine) == false)
@@ -335,25 +304,16 @@ namespace Infragistics.Documents.RichText
 			return new Rect(this.Left + left, this.ContentTop + richTextLine.Top, right - left, richTextLine.Height);
 		}
 
-		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort)
+		/// <summary>
+		/// Returns the lines that intersect the view port vertically.
+		/// </summary>
+		public override IEnumerable<IRichTextLine> GetLines(Rect viewPort)
 		{
-			if (viewPort.IsEmpty)
-				yield break;
-
 			double contentTop = this.ContentTop;
-			foreach (RichTextLine line in this._lines)
-			{
-				if (contentTop + line.Bottom >= viewPort.Top && contentTop + line.Top <= viewPort.Bottom)
-					yield return line;
-			}
+			return this._lines.Where(line => viewPort.IsEmpty == false && contentTop + line.Bottom >= viewPort.Top && contentTop + line.Top <= viewPort.Bottom);
 		}
 
-		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort)
-		{
-			yield break;
-		}
-
-		#endregion //ILayoutBlock Members
+		#endregion //Block Overrides
 
 		#region ILayoutNodeWithLines Members
 

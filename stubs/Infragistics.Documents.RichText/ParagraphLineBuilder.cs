@@ -403,12 +403,8 @@ namespace Infragistics.Documents.RichText
 			if (contents[lastVisible].IsNewLineOrParagraphMark)
 				lastVisible--;
 
-			if (lastVisible < 0)
-				return;
-
-			RichTextLineContent last = contents[lastVisible];
-			double textRight = last.ContentType == RichTextLineContentType.Text ? last.X + last.ContentWidthValue : last.Right;
-			double extra = this._right - textRight;
+			// A line with only a break or the mark aligns that (the caret of an empty line follows the alignment).
+			double extra = this._right - RichTextLine.GetTextRight(contents);
 
 			if (extra <= Epsilon)
 				return;

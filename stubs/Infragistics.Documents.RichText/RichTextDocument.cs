@@ -269,12 +269,6 @@ namespace Infragistics.Documents.RichText
 			return paragraphs;
 		}
 
-		/// <summary>Returns every paragraph of the document in document order.</summary>
-		internal IEnumerable<ParagraphNode> GetAllParagraphs()
-		{
-			return this.GetParagraphs(new DocumentSpan(0, this.AggregateOffsetCount));
-		}
-
 		/// <summary>
 		/// Returns the paragraphs of the list holding the offset (the list paragraphs next to each other in the same body or cell), or
 		/// null when the offset is not in a list paragraph.
@@ -466,21 +460,7 @@ namespace Infragistics.Documents.RichText
 				return;
 			}
 
-			if (this.BeginEdit(documentOffset, documentOffset, out cancelMessage) == false)
-				return;
-
-			int offset = this.AdjustDocumentOffsetForInput(documentOffset);
-			int before = this.AggregateOffsetCount;
-
-			try
-			{
-				this.InsertTextCore(offset, text, characterSettings, runStyleId, inheritSettings);
-			}
-			finally
-			{
-				this.LogChange(offset, 0, this.AggregateOffsetCount - before);
-				this.EndEdit(DocumentChangeType.DocumentContentsChanged);
-			}
+			this.InsertAt(documentOffset, out cancelMessage, offset => this.InsertTextCore(offset, text, characterSettings, runStyleId, inheritSettings));
 		}
 
 		/// <summary>
@@ -496,21 +476,7 @@ namespace Infragistics.Documents.RichText
 		/// </summary>
 		public void InsertParagraph(int documentOffset, out string cancelMessage)
 		{
-			if (this.BeginEdit(documentOffset, documentOffset, out cancelMessage) == false)
-				return;
-
-			int offset = this.AdjustDocumentOffsetForInput(documentOffset);
-			int before = this.AggregateOffsetCount;
-
-			try
-			{
-				this.SplitParagraph(offset);
-			}
-			finally
-			{
-				this.LogChange(offset, 0, this.AggregateOffsetCount - before);
-				this.EndEdit(DocumentChangeType.DocumentContentsChanged);
-			}
+			this.InsertAt(documentOffset, out cancelMessage, offset => this.SplitParagraph(offset));
 		}
 
 		/// <summary>
@@ -756,23 +722,8 @@ namespace Infragistics.Documents.RichText
 		/// <param name="cancelMessage">Why nothing was inserted, or null.</param>
 		internal ImageNode InsertImage(int documentOffset, object imageSource, double width, double height, out string cancelMessage)
 		{
-			if (this.BeginEdit(documentOffset, documentOffset, out cancelMessage) == false)
-				return null;
-
-			int offset = this.AdjustDocumentOffsetForInput(documentOffset);
 			ImageNode image = new ImageNode(imageSource, width, height);
-
-			try
-			{
-				this.InsertInline(offset, image);
-			}
-			finally
-			{
-				this.LogChange(offset, 0, 1);
-				this.EndEdit(DocumentChangeType.DocumentContentsChanged);
-			}
-
-			return image;
+			return this.InsertAt(documentOffset, out cancelMessage, offset => this.InsertInline(offset, image)) ? image : null;
 		}
 
 		/// <summary>
@@ -791,13 +742,9 @@ namespace Infragistics.Documents.RichText
 				return null;
 			}
 
-			if (this.BeginEdit(offset, offset, out cancelMessage) == false)
-				return null;
-
-			int insertOffset = this.AdjustDocumentOffsetForInput(offset);
 			HyperlinkNode hyperlink = new HyperlinkNode(uri, null);
 
-			try
+			bool inserted = this.InsertAt(offset, out cancelMessage, insertOffset =>
 			{
 				string styleId;
 				CharacterSettings settings = this.GetLocalCharacterSettingsForInput(insertOffset, out styleId).Clone();
@@ -805,14 +752,9 @@ namespace Infragistics.Documents.RichText
 				settings.UnderlineType = RichText.UnderlineType.Single;
 				hyperlink.AddChild(new RunNode(text, settings, "Hyperlink"));
 				this.InsertInline(insertOffset, hyperlink);
-			}
-			finally
-			{
-				this.LogChange(insertOffset, 0, text.Length);
-				this.EndEdit(DocumentChangeType.DocumentContentsChanged);
-			}
+			});
 
-			return hyperlink;
+			return inserted ? hyperlink : null;
 		}
 
 		/// <summary>
@@ -946,21 +888,7 @@ namespace Infragistics.Documents.RichText
 				return;
 			}
 
-			if (this.BeginEdit(offset, offset, out cancelMessage) == false)
-				return;
-
-			int insertOffset = this.AdjustDocumentOffsetForInput(offset);
-			int before = this.AggregateOffsetCount;
-
-			try
-			{
-				this.InsertFragmentCore(insertOffset, fragment);
-			}
-			finally
-			{
-				this.LogChange(insertOffset, 0, this.AggregateOffsetCount - before);
-				this.EndEdit(DocumentChangeType.DocumentContentsChanged);
-			}
+			this.InsertAt(offset, out cancelMessage, insertOffset => this.InsertFragmentCore(insertOffset, fragment));
 		}
 
 		#endregion //Editing
@@ -976,28 +904,6 @@ namespace Infragistics.Documents.RichText
 				throw new ArgumentNullException("provider");
 
 			provider.Save(this, stream);
-		}
-
-		/// <summary>
-		/// Replaces the whole content with the content read from the stream. Versions from before are no longer compatible, and the
-		/// undo history is cleared.
-		/// </summary>
-		internal void Load(SerializationProviderBase provider, Stream stream)
-		{
-			RichTextDocument loaded = provider.Load(stream);
-
-			while (this._rootNode.ChildCount > 0)
-				this._rootNode.RemoveChildAt(0);
-
-			InlineEditing.MoveChildren(loaded._rootNode, 0, this._rootNode, 0);
-
-			if (this._rootNode.ChildCount == 0)
-				this._rootNode.AddChild(new ParagraphNode());
-
-			this._undoManager.Clear();
-			this._versionNumber++;
-			this._currentVersion = RichTextDocumentVersion.CreateInitial(this, this._versionNumber);
-			this.RaiseContentChanged(DocumentChangeType.DocumentContentsChanged);
 		}
 
 		#endregion //Serialization
@@ -1046,6 +952,31 @@ namespace Infragistics.Documents.RichText
 		#endregion //Undo support
 
 		#region Private Methods
+
+		/// <summary>
+		/// Makes an insertion at the offset where input at documentOffset goes (see <see cref="AdjustDocumentOffsetForInput"/>) as one
+		/// edit; returns false when the edit was refused.
+		/// </summary>
+		private bool InsertAt(int documentOffset, out string cancelMessage, Action<int> insert)
+		{
+			if (this.BeginEdit(documentOffset, documentOffset, out cancelMessage) == false)
+				return false;
+
+			int offset = this.AdjustDocumentOffsetForInput(documentOffset);
+			int before = this.AggregateOffsetCount;
+
+			try
+			{
+				insert(offset);
+			}
+			finally
+			{
+				this.LogChange(offset, 0, this.AggregateOffsetCount - before);
+				this.EndEdit(DocumentChangeType.DocumentContentsChanged);
+			}
+
+			return true;
+		}
 
 		private bool BeginEdit(int start, int end, out string cancelMessage)
 		{

@@ -39,8 +39,7 @@ namespace Infragistics.Documents.RichText
 		#region Properties
 
 		/// <summary>
-		/// Returns the area hit, as the mouse actions use it (<see cref="RichTextHitTestResultArea.TableGridline"/>,
-		/// <see cref="RichTextHitTestResultArea.FlowRow"/>, <see cref="RichTextHitTestResultArea.TableCell"/> ...).
+		/// Returns the area of the first hit (<see cref="RichTextHitTestResultArea.None"/> when nothing was hit).
 		/// </summary>
 		public RichTextHitTestResultArea HitTestArea
 		{
@@ -149,7 +148,7 @@ namespace Infragistics.Documents.RichText
 		/// <param name="includeAllOverlappingHits">True to report the containing paragraph after a hyperlink or bullet hit.</param>
 		public void Update(Point layoutPoint, double verticalViewOffset, bool includeAllOverlappingHits)
 		{
-			this.UpdateFromPoint(layoutPoint, new Point(layoutPoint.X, layoutPoint.Y - verticalViewOffset), includeAllOverlappingHits);
+			this.Update(layoutPoint, new Point(layoutPoint.X, layoutPoint.Y - verticalViewOffset), includeAllOverlappingHits);
 		}
 
 		/// <summary>
@@ -160,7 +159,24 @@ namespace Infragistics.Documents.RichText
 		/// <param name="includeAllOverlappingHits">True to report the containing paragraph after a hyperlink or bullet hit.</param>
 		public void Update(Point layoutPoint, Point textAreaPoint, bool includeAllOverlappingHits)
 		{
-			this.UpdateFromPoint(layoutPoint, textAreaPoint, includeAllOverlappingHits);
+			this.Reset();
+			this._textAreaPoint = textAreaPoint;
+
+			if (this._layoutManager == null)
+				return;
+
+			this._documentOffset = this._layoutManager.GetDocumentOffsetFromLayoutPoint(layoutPoint, false, false) ?? 0;
+			this._hits = this._layoutManager.HitTest(layoutPoint, includeAllOverlappingHits);
+
+			if (this._hits != null)
+			{
+				this._hitTestArea = this._hits[0].Area;
+				this.SetNodes(this._hits[0].LayoutNode);
+			}
+			else
+			{
+				this.SetNodes(this._layoutManager.GetParagraphAtDocumentOffset(this._documentOffset));
+			}
 		}
 
 		/// <summary>
@@ -217,27 +233,6 @@ namespace Infragistics.Documents.RichText
 
 		#region Private Methods
 
-		private static RichTextHitTestResultArea GetActionArea(RichTextHitTestResultArea area)
-		{
-			switch (area)
-			{
-				case RichTextHitTestResultArea.ColumnResizeRightSide:
-					return RichTextHitTestResultArea.TableGridline;
-				case RichTextHitTestResultArea.RowResizeBottomSide:
-					return RichTextHitTestResultArea.FlowRow;
-				case RichTextHitTestResultArea.SelectCell:
-					return RichTextHitTestResultArea.TableCell;
-				case RichTextHitTestResultArea.SelectColumn:
-					return RichTextHitTestResultArea.TableColumn;
-				case RichTextHitTestResultArea.SelectRow:
-					return RichTextHitTestResultArea.TableRow;
-				case RichTextHitTestResultArea.ResizeRectangle:
-					return RichTextHitTestResultArea.TableResize;
-				default:
-					return area;
-			}
-		}
-
 		private void Reset()
 		{
 			this._hitTestArea = RichTextHitTestResultArea.None;
@@ -265,28 +260,6 @@ namespace Infragistics.Documents.RichText
 					this._tableLayoutNode = (TableLayoutNode)node;
 					return;
 				}
-			}
-		}
-
-		private void UpdateFromPoint(Point layoutPoint, Point textAreaPoint, bool includeAllOverlappingHits)
-		{
-			this.Reset();
-			this._textAreaPoint = textAreaPoint;
-
-			if (this._layoutManager == null)
-				return;
-
-			this._documentOffset = this._layoutManager.GetDocumentOffsetFromLayoutPoint(layoutPoint, false, false) ?? 0;
-			this._hits = this._layoutManager.HitTest(layoutPoint, includeAllOverlappingHits);
-
-			if (this._hits != null)
-			{
-				this._hitTestArea = GetActionArea(this._hits[0].Area);
-				this.SetNodes(this._hits[0].LayoutNode);
-			}
-			else
-			{
-				this.SetNodes(this._layoutManager.GetParagraphAtDocumentOffset(this._documentOffset));
 			}
 		}
 

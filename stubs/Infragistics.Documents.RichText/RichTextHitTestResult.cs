@@ -36,7 +36,8 @@ namespace Infragistics.Documents.RichText
 
 		/// <summary>
 		/// Returns the layout node hit: the paragraph (text, bullet), the <see cref="HyperlinkLayoutNode"/> (hyperlink), the cell
-		/// (cell selection, column selection, gridline, row edge), the row (row selection, row end) or the table (resize handle).
+		/// (cell selection, column selection, gridline, row edge) or the row (row selection, row end, and the table's last row for
+		/// the resize handle).
 		/// </summary>
 		public LayoutNodeBase LayoutNode
 		{

@@ -3,11 +3,11 @@
 namespace Infragistics.Documents.RichText
 {
 	/// <summary>
-	/// The area of the layout that a point hits. <see cref="LayoutManagerBase.HitTest"/> reports the fine areas (the ones that
-	/// choose a mouse cursor: <see cref="ColumnResizeRightSide"/>, <see cref="RowResizeBottomSide"/>, <see cref="SelectCell"/>,
-	/// <see cref="SelectColumn"/>, <see cref="SelectRow"/>, <see cref="ResizeRectangle"/>); <see cref="RichTextHitTestInfo.HitTestArea"/>
-	/// maps them to the areas the mouse actions use (<see cref="TableGridline"/>, <see cref="FlowRow"/>, <see cref="TableCell"/>,
-	/// <see cref="TableColumn"/>, <see cref="TableRow"/>, <see cref="TableResize"/>).
+	/// The area of the layout that a point hits. Each table area has two names that are the same value: the one the mouse actions
+	/// switch on (<see cref="TableGridline"/>, <see cref="FlowRow"/>, <see cref="TableCell"/>, <see cref="TableColumn"/>,
+	/// <see cref="TableRow"/>, <see cref="TableResize"/>) and the one the mouse cursor is chosen by (<see cref="ColumnResizeRightSide"/>,
+	/// <see cref="RowResizeBottomSide"/>, <see cref="SelectCell"/>, <see cref="SelectColumn"/>, <see cref="SelectRow"/>,
+	/// <see cref="ResizeRectangle"/>), so that both readers see their name for the same hit.
 	/// </summary>
 	public enum RichTextHitTestResultArea
 	{
@@ -44,22 +44,22 @@ namespace Infragistics.Documents.RichText
 		/// <summary>The resize handle at the bottom right corner of a table.</summary>
 		TableResize,
 
-		/// <summary>Hit test result for <see cref="TableGridline"/>.</summary>
-		ColumnResizeRightSide,
+		/// <summary>The same area as <see cref="TableGridline"/>.</summary>
+		ColumnResizeRightSide = TableGridline,
 
-		/// <summary>Hit test result for <see cref="FlowRow"/>.</summary>
-		RowResizeBottomSide,
+		/// <summary>The same area as <see cref="FlowRow"/>.</summary>
+		RowResizeBottomSide = FlowRow,
 
-		/// <summary>Hit test result for <see cref="TableCell"/>.</summary>
-		SelectCell,
+		/// <summary>The same area as <see cref="TableCell"/>.</summary>
+		SelectCell = TableCell,
 
-		/// <summary>Hit test result for <see cref="TableColumn"/>.</summary>
-		SelectColumn,
+		/// <summary>The same area as <see cref="TableColumn"/>.</summary>
+		SelectColumn = TableColumn,
 
-		/// <summary>Hit test result for <see cref="TableRow"/>.</summary>
-		SelectRow,
+		/// <summary>The same area as <see cref="TableRow"/>.</summary>
+		SelectRow = TableRow,
 
-		/// <summary>Hit test result for <see cref="TableResize"/>.</summary>
-		ResizeRectangle
+		/// <summary>The same area as <see cref="TableResize"/>.</summary>
+		ResizeRectangle = TableResize
 	}
 }

@@ -158,6 +158,28 @@ namespace Infragistics.Documents.RichText
 		}
 
 		/// <summary>
+		/// Returns the right edge of the visible content of a line's items: without the break or mark at the end and the spaces before it.
+		/// </summary>
+		internal static double GetTextRight(IList<RichTextLineContent> contents)
+		{
+			int lastVisible = contents.Count - 1;
+			if (contents[lastVisible].IsNewLineOrParagraphMark)
+				lastVisible--;
+
+			// A line with only a break or the mark ends where that starts.
+			RichTextLineContent last = lastVisible >= 0 ? contents[lastVisible] : null;
+			return last == null ? contents[0].X : last.ContentType == RichTextLineContentType.Text ? last.X + last.ContentWidthValue : last.Right;
+		}
+
+		/// <summary>
+		/// Returns the right edge of the line's visible content (see <see cref="GetTextRight"/>).
+		/// </summary>
+		internal double TextRight
+		{
+			get { return GetTextRight(this._contents); }
+		}
+
+		/// <summary>
 		/// Returns the right edge of the line's content, with or without the paragraph mark at its end.
 		/// </summary>
 		internal double GetRight(bool includeParagraphMark)

@@ -472,12 +472,13 @@ namespace Infragistics.Documents.RichText
 		#region OnDocumentContentChanged
 
 		/// <summary>
-		/// Brings the selection up to date after an edit of the document: ranges are translated, the selected list indicators
-		/// and the pending character settings are dropped, and PropertyChanged is raised for what changed.
+		/// Brings the selection up to date after an edit of the document: ranges are translated, the selected list indicators,
+		/// the anchor and the pending character settings are dropped, and PropertyChanged is raised for what changed.
 		/// </summary>
 		public void OnDocumentContentChanged()
 		{
 			this.EnsureCurrent();
+			this._selectionAnchorOffset = null;
 			this.ClearListIndicators();
 			this.RaiseChanges();
 			this.PendingCharacterSettings = null;

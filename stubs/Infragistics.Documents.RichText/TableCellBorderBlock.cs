@@ -59,17 +59,17 @@ namespace Infragistics.Documents.RichText
 
 		public Rect? OverallRect
 		{
-			get { return this._cell.Bounds; }
+			get { return this._cell.OverallRect; }
 		}
 
 		public Rect? BorderRect
 		{
-			get { return this._cell.Bounds; }
+			get { return this._cell.OverallRect; }
 		}
 
 		public Rect? ShadingRect
 		{
-			get { return this._cell.Bounds; }
+			get { return this._cell.OverallRect; }
 		}
 
 		/// <summary>

@@ -1,6 +1,4 @@
 // Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
-using System.Collections.Generic;
-using System.Windows;
 
 namespace Infragistics.Documents.RichText
 {
@@ -8,7 +6,7 @@ namespace Infragistics.Documents.RichText
 	/// The layout of a table cell: its paragraphs laid out in the cell's column width less the cell margins. The cell's rectangle
 	/// spans the row's height; its borders are drawn by its <see cref="BorderBlock"/>, the block between the row and the cell.
 	/// </summary>
-	public class TableCellLayoutNode : LayoutNodeBase, ILayoutBlock
+	public class TableCellLayoutNode : BlockLayoutNodeBase
 	{
 		#region Member Variables
 
@@ -38,7 +36,7 @@ namespace Infragistics.Documents.RichText
 		/// <summary>
 		/// Returns the block that contains the cell: its <see cref="BorderBlock"/> (whose parent is the row).
 		/// </summary>
-		public ILayoutBlock ParentBlock
+		public override ILayoutBlock ParentBlock
 		{
 			get { return this._borderBlock; }
 		}
@@ -82,13 +80,13 @@ namespace Infragistics.Documents.RichText
 		internal double MinHeight { get; private set; }
 
 		/// <summary>The left edge of the cell's content.</summary>
-		internal double ContentLeft
+		internal override double ContentLeft
 		{
 			get { return this.Left + MarginX; }
 		}
 
 		/// <summary>The top edge of the cell's content.</summary>
-		internal double ContentTop
+		internal override double ContentTop
 		{
 			get { return this.Top + MarginY; }
 		}
@@ -114,7 +112,7 @@ namespace Infragistics.Documents.RichText
 
 			this.ChildNodesInternal.Clear();
 			double contentWidth = System.Math.Max(1, width - 2 * MarginX);
-			double contentHeight = this.LayoutManager.LayoutBlocks(cell.ChildNodes, this, this, this.ContentLeft, this.ContentTop, contentWidth, ref offset);
+			double contentHeight = this.LayoutManager.LayoutBlocks(cell.ChildNodes, this, this.ContentLeft, this.ContentTop, contentWidth, ref offset);
 
 			this.MinHeight = contentHeight + 2 * MarginY;
 			this.Height = this.MinHeight;
@@ -122,99 +120,5 @@ namespace Infragistics.Documents.RichText
 		}
 
 		#endregion //Methods
-
-		#region ILayoutBlock Members
-
-		Extent ILayoutBlock.OverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.Left); }
-		}
-
-		Extent ILayoutBlock.OverallOffsetY
-		{
-			get { return Extent.FromLogicalPixels(this.Top); }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.ContentLeft); }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetY
-		{
-			get { return Extent.FromLogicalPixels(this.ContentTop); }
-		}
-
-		Rect? ILayoutBlock.OverallRect
-		{
-			get { return this.Bounds; }
-		}
-
-		Rect? ILayoutBlock.BorderRect
-		{
-			get { return this.Bounds; }
-		}
-
-		Rect? ILayoutBlock.ShadingRect
-		{
-			get { return this.Bounds; }
-		}
-
-		BlockNodeBorders ILayoutBlock.Borders
-		{
-			get { return null; }
-		}
-
-		Shading? ILayoutBlock.Shading
-		{
-			get { return null; }
-		}
-
-		bool ILayoutBlock.IsContentClipped
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.IsDropCap
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.HasChildBlocks
-		{
-			get { return this.ChildNodesInternal.Count > 0; }
-		}
-
-		int ILayoutBlock.LineCount
-		{
-			get { return 0; }
-		}
-
-		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset)
-		{
-			return null;
-		}
-
-		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark)
-		{
-			return null;
-		}
-
-		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort)
-		{
-			yield break;
-		}
-
-		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort)
-		{
-			foreach (LayoutNodeBase child in this.ChildNodesInternal)
-			{
-				ILayoutBlock block = child as ILayoutBlock;
-				if (block != null && child.IntersectsVertically(viewPort))
-					yield return block;
-			}
-		}
-
-		#endregion //ILayoutBlock Members
 	}
 }

@@ -38,27 +38,6 @@ namespace Infragistics.Documents.RichText
 		/// <summary>Gets/sets the borders of the cell (single thin lines by default).</summary>
 		internal BlockNodeBorders Borders { get; set; }
 
-		/// <summary>Returns the first grid column of the cell.</summary>
-		internal int ColumnIndex
-		{
-			get
-			{
-				int column = 0;
-				NodeBase row = this.Parent;
-
-				for (int i = 0; row != null && row.GetChild(i) != this; i++)
-					column += ((TableCellNode)row.GetChild(i))._columnSpan;
-
-				return column;
-			}
-		}
-
-		/// <summary>Returns the zero-based index of the cell's row in its table.</summary>
-		internal int RowIndex
-		{
-			get { return this.Parent != null ? this.Parent.IndexInParent : -1; }
-		}
-
 		#endregion //Properties
 
 		#region Methods

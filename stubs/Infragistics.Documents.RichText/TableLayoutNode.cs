@@ -1,6 +1,5 @@
 // Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
 using System.Collections.Generic;
-using System.Windows;
 
 namespace Infragistics.Documents.RichText
 {
@@ -9,7 +8,7 @@ namespace Infragistics.Documents.RichText
 	/// width share the rest of the available width evenly. The sizing methods change the table's column widths and row heights
 	/// through a document edit (with undo).
 	/// </summary>
-	public class TableLayoutNode : LayoutNodeBase, ILayoutBlock
+	public class TableLayoutNode : BlockLayoutNodeBase
 	{
 		#region Member Variables
 
@@ -18,7 +17,6 @@ namespace Infragistics.Documents.RichText
 		/// <summary>The smallest width of a column.</summary>
 		internal const double MinColumnWidth = 2 * TableCellLayoutNode.MarginX + 8;
 
-		private ILayoutBlock _parentBlock;
 		private double[] _columnWidths = new double[0];
 
 		#endregion //Member Variables
@@ -33,30 +31,6 @@ namespace Infragistics.Documents.RichText
 		#endregion //Constructor
 
 		#region Properties
-
-		/// <summary>
-		/// Returns the left edge of the table.
-		/// </summary>
-		public Extent OverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.Left); }
-		}
-
-		/// <summary>
-		/// Returns the top edge of the table.
-		/// </summary>
-		public Extent OverallOffsetY
-		{
-			get { return Extent.FromLogicalPixels(this.Top); }
-		}
-
-		/// <summary>
-		/// Returns the rectangle of the table's cells.
-		/// </summary>
-		public Rect? OverallRect
-		{
-			get { return this.Bounds; }
-		}
 
 		/// <summary>
 		/// Returns the number of columns.
@@ -245,10 +219,9 @@ namespace Infragistics.Documents.RichText
 		/// <summary>
 		/// Lays out the table in the available width and returns its height.
 		/// </summary>
-		internal double Layout(TableNode table, double left, double top, double availableWidth, ILayoutBlock parentBlock, LayoutNodeBase parentNode, ref int offset)
+		internal double Layout(TableNode table, double left, double top, double availableWidth, LayoutNodeBase parentNode, ref int offset)
 		{
 			int tableStart = offset;
-			this._parentBlock = parentBlock;
 			this.ParentNode = parentNode;
 			this.Left = left;
 			this.Top = top;
@@ -370,88 +343,5 @@ namespace Infragistics.Documents.RichText
 		#endregion //Private Methods
 
 		#endregion //Methods
-
-		#region ILayoutBlock Members
-
-		ILayoutBlock ILayoutBlock.ParentBlock
-		{
-			get { return this._parentBlock; }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.Left); }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetY
-		{
-			get { return Extent.FromLogicalPixels(this.Top); }
-		}
-
-		Rect? ILayoutBlock.BorderRect
-		{
-			get { return this.Bounds; }
-		}
-
-		Rect? ILayoutBlock.ShadingRect
-		{
-			get { return this.Bounds; }
-		}
-
-		BlockNodeBorders ILayoutBlock.Borders
-		{
-			get { return null; }
-		}
-
-		Shading? ILayoutBlock.Shading
-		{
-			get { return null; }
-		}
-
-		bool ILayoutBlock.IsContentClipped
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.IsDropCap
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.HasChildBlocks
-		{
-			get { return this.ChildNodesInternal.Count > 0; }
-		}
-
-		int ILayoutBlock.LineCount
-		{
-			get { return 0; }
-		}
-
-		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset)
-		{
-			return null;
-		}
-
-		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark)
-		{
-			return null;
-		}
-
-		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort)
-		{
-			yield break;
-		}
-
-		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort)
-		{
-			foreach (LayoutNodeBase row in this.ChildNodesInternal)
-			{
-				if (row.IntersectsVertically(viewPort))
-					yield return (ILayoutBlock)row;
-			}
-		}
-
-		#endregion //ILayoutBlock Members
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
-using System.Collections.Generic;
-using System.Windows;
 
 namespace Infragistics.Documents.RichText
 {
@@ -8,12 +6,12 @@ namespace Infragistics.Documents.RichText
 	/// The layout of a table row: its cells side by side, as tall as the tallest cell (or the row's set height). The row-end mark
 	/// sits just right of the last cell.
 	/// </summary>
-	public class TableRowLayoutNode : LayoutNodeBase, ILayoutBlock
+	public class TableRowLayoutNode : BlockLayoutNodeBase
 	{
 		#region Member Variables
 
-		/// <summary>The width of the area right of the last cell that belongs to the row end.</summary>
-		internal const double RowEndAreaWidth = 16;
+		/// <summary>The width right of the last cell that the caret at the row end takes (it stands 2 pixels right of the cell).</summary>
+		internal const double RowEndCaretWidth = 3;
 
 		private const double MinRowHeight = 4;
 
@@ -124,107 +122,5 @@ namespace Infragistics.Documents.RichText
 		#endregion //Internal Methods
 
 		#endregion //Methods
-
-		#region ILayoutBlock Members
-
-		ILayoutBlock ILayoutBlock.ParentBlock
-		{
-			get { return this.ParentNode as ILayoutBlock; }
-		}
-
-		Extent ILayoutBlock.OverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.Left); }
-		}
-
-		Extent ILayoutBlock.OverallOffsetY
-		{
-			get { return Extent.FromLogicalPixels(this.Top); }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetX
-		{
-			get { return Extent.FromLogicalPixels(this.Left); }
-		}
-
-		Extent ILayoutBlock.ContentOverallOffsetY
-		{
-			get { return Extent.FromLogicalPixels(this.Top); }
-		}
-
-		Rect? ILayoutBlock.OverallRect
-		{
-			get { return this.Bounds; }
-		}
-
-		Rect? ILayoutBlock.BorderRect
-		{
-			get { return this.Bounds; }
-		}
-
-		Rect? ILayoutBlock.ShadingRect
-		{
-			get { return this.Bounds; }
-		}
-
-		BlockNodeBorders ILayoutBlock.Borders
-		{
-			get { return null; }
-		}
-
-		Shading? ILayoutBlock.Shading
-		{
-			get { return null; }
-		}
-
-		bool ILayoutBlock.IsContentClipped
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.IsDropCap
-		{
-			get { return false; }
-		}
-
-		bool ILayoutBlock.HasChildBlocks
-		{
-			get { return this.ChildNodesInternal.Count > 0; }
-		}
-
-		int ILayoutBlock.LineCount
-		{
-			get { return 0; }
-		}
-
-		IRichTextLine ILayoutBlock.GetLineAtDocumentOffset(int documentOffset)
-		{
-			return null;
-		}
-
-		Rect? ILayoutBlock.GetLineBounds(IRichTextLine line, bool includeParagraphMark)
-		{
-			return null;
-		}
-
-		IEnumerable<IRichTextLine> ILayoutBlock.GetLines(Rect viewPort)
-		{
-			yield break;
-		}
-
-		IEnumerable<ILayoutBlock> ILayoutBlock.GetChildBlocksInViewPort(Rect viewPort)
-		{
-			if (this.IntersectsVertically(viewPort) == false)
-				yield break;
-
-			foreach (LayoutNodeBase child in this.ChildNodesInternal)
-			{
-				TableCellLayoutNode cell = child as TableCellLayoutNode;
-				if (cell != null)
-					yield return cell.BorderBlock;
-			}
-		}
-
-		#endregion //ILayoutBlock Members
 	}
 }

@@ -66,8 +66,8 @@ namespace Infragistics.Documents.RichText
 				: double.PositiveInfinity;
 
 			int offset = 0;
-			double height = this.LayoutBlocks(this.Document.RootNode.ChildNodes, null, null, paddingX, paddingY, availableWidth, ref offset);
-			this.SetLayoutExtent(paddingY + height, paddingX);
+			double height = this.LayoutBlocks(this.Document.RootNode.ChildNodes, null, paddingX, paddingY, availableWidth, ref offset);
+			this.SetLayoutExtent(paddingY + height);
 		}
 
 		#endregion //Methods

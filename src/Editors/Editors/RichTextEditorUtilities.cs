@@ -493,7 +493,7 @@ namespace Infragistics.Controls.Editors
             int documentOffset = document.AdjustDocumentOffsetForInput(caretDocumentOffset.Offset);
             documentView.Caret.SetDocumentOffset(documentOffset, true, true);
 
-            var mergedSettings = Utilities.MergeThreeLazy<CharacterSettings>(null, documentView.Selection.PendingCharacterSettings, characterSettings);
+            var mergedSettings = Utilities.MergeThreeLazy<CharacterSettings>(null, characterSettings, documentView.Selection.PendingCharacterSettings);
 
             string exceptionMessage = string.Empty;
 

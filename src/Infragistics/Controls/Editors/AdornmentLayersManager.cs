@@ -88,6 +88,7 @@ namespace Infragistics.Controls.Editors
 
 		/// <summary>
 		/// Re-renders the visible content and, after the next layout pass, has every adornment generator refresh its adornments.
+		/// The text area is rendered again too, since its background follows the horizontal scroll offset.
 		/// </summary>
 		internal void InvalidateAllLayers()
 		{
@@ -100,7 +101,7 @@ namespace Infragistics.Controls.Editors
 			foreach (AdornmentLayer adornmentLayer in this._adornmentLayers)
 				adornmentLayer.IsRefreshPending = true;
 
-			this._textArea.InvalidateArrange();
+			this._textArea.InvalidateVisual();
 		}
 
 		#endregion //InvalidateAllLayers

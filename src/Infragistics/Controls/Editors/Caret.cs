@@ -244,8 +244,8 @@ namespace Infragistics.Controls.Editors
 		/// clicking, inserting); false keeps the preferred x (moves up and down lines and pages).</param>
 		/// <param name="bringIntoView">True to scroll the view so that the caret is fully visible.</param>
 		/// <remarks>
-		/// A collapsed selection follows the caret, so that moves of the caret alone (page moves, the caret placed after an insertion)
-		/// leave the selection where the caret is.
+		/// The selection follows a caret moved away from its active end, collapsed, so that moves of the caret alone (page moves, the
+		/// caret placed after an insertion) leave the selection where the caret is.
 		/// </remarks>
 		internal void SetDocumentOffset(int documentOffset, bool makeLocationPreferred = false, bool bringIntoView = false)
 		{
@@ -267,7 +267,7 @@ namespace Infragistics.Controls.Editors
 
 			this._documentOffset = new VersionedDocumentOffset(document, offset);
 
-			this.SynchronizeCollapsedSelection(offset);
+			this.SynchronizeSelection(offset);
 
 			this.UpdatePixelLocation();
 
@@ -472,15 +472,16 @@ namespace Infragistics.Controls.Editors
 
 		#endregion //RaisePropertyChanged
 
-		#region SynchronizeCollapsedSelection
+		#region SynchronizeSelection
 
-		private void SynchronizeCollapsedSelection(int offset)
+		// The caret stands at the selection's active end; a caret moved elsewhere (e.g. by a page move) takes the selection along, collapsed.
+		private void SynchronizeSelection(int offset)
 		{
 			if (this._isSynchronizingSelection)
 				return;
 
 			Selection selection = this._documentView.Selection;
-			if (selection.Length != 0 || selection.Start == offset)
+			if (offset == (selection.IsSelectionInverted ? selection.Start : selection.End))
 				return;
 
 			this._isSynchronizingSelection = true;
@@ -494,7 +495,7 @@ namespace Infragistics.Controls.Editors
 			}
 		}
 
-		#endregion //SynchronizeCollapsedSelection
+		#endregion //SynchronizeSelection
 
 		#region UpdatePixelLocation
 

@@ -54,7 +54,7 @@ namespace Infragistics.Controls.Editors
 			this._document = document;
 			this._documentView = documentView;
 			this._restoreCaretOnly = restoreCaretOnly;
-			this._stateAtStart = new CaretAndSelectionState(document, caretDocumentOffset, OffsetTrackingMode.Default, restoreCaretOnly ? null : selectionRanges, isSelectionInverted);
+			this._stateAtStart = new CaretAndSelectionState(caretDocumentOffset, OffsetTrackingMode.Default, restoreCaretOnly ? null : selectionRanges, isSelectionInverted);
 		}
 
 		#endregion //Constructors
@@ -72,7 +72,7 @@ namespace Infragistics.Controls.Editors
 			{
 				Selection selection = this._documentView.Selection;
 				Range[] ranges = this._restoreCaretOnly ? null : selection.GetArrayOfClonedRanges();
-				this._stateAtCommit = new CaretAndSelectionState(this._document, this._documentView.Caret.DocumentOffset, OffsetTrackingMode.Ahead, ranges, selection.IsSelectionInverted);
+				this._stateAtCommit = new CaretAndSelectionState(this._documentView.Caret.DocumentOffset, OffsetTrackingMode.Ahead, ranges, selection.IsSelectionInverted);
 			}
 
 			base.Commit();
@@ -122,9 +122,9 @@ namespace Infragistics.Controls.Editors
 			private readonly int[] _anchors;
 			private readonly int[] _activeEnds;
 
-			internal CaretAndSelectionState(RichTextDocument document, VersionedDocumentOffset caretOffset, OffsetTrackingMode caretTrackingMode, Range[] ranges, bool isSelectionInverted)
+			internal CaretAndSelectionState(VersionedDocumentOffset caretOffset, OffsetTrackingMode caretTrackingMode, Range[] ranges, bool isSelectionInverted)
 			{
-				this._caretOffset = ToCurrentOffset(document, caretOffset, caretTrackingMode);
+				this._caretOffset = caretOffset.TranslateToCurrentVersion(caretTrackingMode).Offset;
 
 				int count = ranges != null ? ranges.Length : 0;
 				this._anchors = new int[count];
@@ -132,8 +132,8 @@ namespace Infragistics.Controls.Editors
 
 				for (int i = 0; i < count; i++)
 				{
-					int start = ToCurrentOffset(document, ranges[i].StartVersioned, OffsetTrackingMode.Default);
-					int end = ToCurrentOffset(document, ranges[i].EndVersioned, OffsetTrackingMode.Default);
+					int start = ranges[i].StartVersioned.TranslateToCurrentVersion(OffsetTrackingMode.Default).Offset;
+					int end = ranges[i].EndVersioned.TranslateToCurrentVersion(OffsetTrackingMode.Default).Offset;
 
 					// The inversion belongs to the selection's main range, the first one.
 					bool inverted = isSelectionInverted && i == 0;
@@ -184,15 +184,6 @@ namespace Infragistics.Controls.Editors
 				}
 
 				documentView.Caret.SetDocumentOffset(caretOffset, true, true);
-			}
-
-			private static int ToCurrentOffset(RichTextDocument document, VersionedDocumentOffset offset, OffsetTrackingMode trackingMode)
-			{
-				RichTextDocumentVersion currentVersion = document.CurrentVersion;
-				if (offset.Version == null || offset.Version == currentVersion || currentVersion.IsCompatibleWith(offset.Version) == false)
-					return offset.Offset;
-
-				return offset.TranslateToCurrentVersion(trackingMode).Offset;
 			}
 		}
 

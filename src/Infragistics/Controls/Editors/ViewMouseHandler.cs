@@ -7,8 +7,9 @@ namespace Infragistics.Controls.Editors
 	/// Hands the mouse input of a view's text area to the view's <see cref="ViewSelectionManager"/>.
 	/// </summary>
 	/// <remarks>
-	/// While the selection manager holds the mouse capture on the view's presenter (during a drag) the moves and the button
-	/// release are raised on the presenter rather than on the text area; the presenter hands those on itself.
+	/// The presenter activates and focuses the view on the preview of a press, before these handlers run. While the selection
+	/// manager holds the mouse capture on the view's presenter (during a drag) the moves and the button release are raised on the
+	/// presenter rather than on the text area; the presenter hands those on itself.
 	/// </remarks>
 	internal class ViewMouseHandler
 	{
@@ -79,25 +80,6 @@ namespace Infragistics.Controls.Editors
 
 		#endregion //Detach
 
-		#region ActivateAndFocusView
-
-		/// <summary>
-		/// Makes the view the active one and gives its presenter the keyboard focus, so the caret, selection and keyboard
-		/// handling follow the view that was clicked.
-		/// </summary>
-		private void ActivateAndFocusView()
-		{
-			RichDocumentView documentView = this._documentView;
-
-			if (documentView.IsActive == false)
-				documentView.Activate();
-
-			if (documentView.HasPresenter && documentView.Presenter.IsKeyboardFocusWithin == false)
-				documentView.Presenter.Focus();
-		}
-
-		#endregion //ActivateAndFocusView
-
 		#endregion //Methods
 
 		#region Event Handlers
@@ -115,8 +97,6 @@ namespace Infragistics.Controls.Editors
 
 		private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			this.ActivateAndFocusView();
-
 			ViewSelectionManager selectionManager = this._documentView.SelectionManager;
 
 			// The second press of a double click selects the word (or table row) instead of starting a new selection.
@@ -153,8 +133,6 @@ namespace Infragistics.Controls.Editors
 
 		private void OnMouseRightButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			this.ActivateAndFocusView();
-
 			this._documentView.SelectionManager.OnMouseRightButtonDown(e);
 		}
 

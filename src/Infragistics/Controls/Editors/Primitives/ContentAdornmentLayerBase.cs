@@ -123,12 +123,13 @@ namespace Infragistics.Controls.Editors.Primitives
 			if (e.PropertyName != "Status" || sender != this._observedLayoutManager)
 				return;
 
+			// A new layout (e.g. for a new width) can move text without changing the layout's extent, the only layout change for
+			// which the view drops the caret positions it caches.
+			this.DocumentView.ClearCaretLayoutInfoCache();
+
+			// The view's own handler refreshes the adornment layers.
 			if (this._observedLayoutManager.Status == LayoutManagerProcessStatus.NormalCompleted)
-			{
-				// Render the new layout and let the adornments follow it.
 				this.InvalidateMeasure();
-				this.DocumentView.RefreshLayersLayout();
-			}
 		}
 
 		#endregion //OnLayoutManagerPropertyChanged

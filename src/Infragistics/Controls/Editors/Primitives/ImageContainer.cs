@@ -17,19 +17,9 @@ namespace Infragistics.Controls.Editors.Primitives
 		/// <param name="isClippingHost">True for the inner container, which clips the image to the crop area.</param>
 		internal ImageContainer(bool isClippingHost)
 		{
-			this.IsClippingHost = isClippingHost;
 			this.ClipToBounds = isClippingHost;
 		}
 
 		#endregion //Constructor
-
-		#region Properties
-
-		/// <summary>
-		/// Gets whether this container clips the image to the crop area.
-		/// </summary>
-		internal bool IsClippingHost { get; private set; }
-
-		#endregion //Properties
 	}
 }

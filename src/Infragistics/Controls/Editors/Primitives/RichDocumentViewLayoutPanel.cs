@@ -227,18 +227,8 @@ namespace Infragistics.Controls.Editors.Primitives
 				_miniSplitter = this.CreateSplitter(new Thickness(1));
 			}
 
-			if (richTextEditor != null)
-			{
-				BindVisibility(_splitter, richTextEditor, XamRichTextEditor.HorizontalSplitterVisibilityProperty);
-				BindVisibility(_miniSplitter, richTextEditor, XamRichTextEditor.HorizontalMiniSplitterVisibilityProperty);
-			}
-			else
-			{
-				BindingOperations.ClearBinding(_splitter, UIElement.VisibilityProperty);
-				BindingOperations.ClearBinding(_miniSplitter, UIElement.VisibilityProperty);
-				_splitter.Visibility = Visibility.Collapsed;
-				_miniSplitter.Visibility = Visibility.Collapsed;
-			}
+			BindVisibility(_splitter, richTextEditor, XamRichTextEditor.HorizontalSplitterVisibilityProperty);
+			BindVisibility(_miniSplitter, richTextEditor, XamRichTextEditor.HorizontalMiniSplitterVisibilityProperty);
 
 			this.InvalidateMeasure();
 		}
@@ -313,13 +303,14 @@ namespace Infragistics.Controls.Editors.Primitives
 
 		#region GetOrderedPresenters
 
-		// The editor keeps its views in top to bottom order (the upper view first).
+		// The editor keeps its views in top to bottom order (the upper view first); a presenter is in the panel only while its
+		// view is one of the editor's views.
 		private List<RichDocumentViewPresenter> GetOrderedPresenters()
 		{
 			if (_presenters.Count < 2 || _richTextEditor == null)
 				return new List<RichDocumentViewPresenter>(_presenters);
 
-			return _presenters.OrderBy(this.GetViewOrder).ToList();
+			return _presenters.OrderBy(presenter => _richTextEditor.Views.IndexOf(presenter.DocumentView)).ToList();
 		}
 
 		#endregion //GetOrderedPresenters
@@ -335,27 +326,6 @@ namespace Infragistics.Controls.Editors.Primitives
 		}
 
 		#endregion //GetViewHeights
-
-		#region GetViewOrder
-
-		private int GetViewOrder(RichDocumentViewPresenter presenter)
-		{
-			int index = _richTextEditor.Views.IndexOf(presenter.DocumentView);
-			if (index >= 0)
-				return index;
-
-			switch (presenter.DocumentView.ViewLocation)
-			{
-				case RichDocumentViewLocation.Upper:
-					return -1;
-				case RichDocumentViewLocation.Lower:
-					return int.MaxValue;
-				default:
-					return _richTextEditor.Views.Count;
-			}
-		}
-
-		#endregion //GetViewOrder
 
 		#region OnSplitterDragCompleted
 

@@ -117,13 +117,8 @@ namespace Infragistics.Controls.Editors.Primitives
 					typeof(Grid).Name,
 					typeof(RichDocumentViewPresenter).Name));
 
-			RichDocumentViewTextArea textArea = this.TextArea;
-			Panel oldParent = VisualTreeHelper.GetParent(textArea) as Panel;
-			if (oldParent != null)
-				oldParent.Children.Remove(textArea);
-
 			_textAreaHostGrid.LayoutTransform = _zoomTransform;
-			_textAreaHostGrid.Children.Add(textArea);
+			_textAreaHostGrid.Children.Add(this.TextArea);
 
 			_marginsPanel = this.GetTemplateChild(MarginsPanelPartName) as DockPanel;
 			this.EnsureMarginPresenters();
@@ -363,21 +358,6 @@ namespace Infragistics.Controls.Editors.Primitives
 		}
 
 		#endregion //OnTextInput
-
-		#region OnVisualParentChanged
-
-		/// <summary>
-		/// Puts back the view's margins when the presenter is placed into a layout panel again.
-		/// </summary>
-		protected override void OnVisualParentChanged(DependencyObject oldParent)
-		{
-			base.OnVisualParentChanged(oldParent);
-
-			if (VisualTreeHelper.GetParent(this) != null)
-				this.EnsureMarginPresenters();
-		}
-
-		#endregion //OnVisualParentChanged
 
 		#endregion //Base Class Overrides
 
@@ -647,24 +627,12 @@ namespace Infragistics.Controls.Editors.Primitives
 			if (_marginsPanel == null)
 				return;
 
+			// The margins go before the text area host, the panel's last (filling) child.
 			int index = 0;
 			foreach (MarginBase margin in this.DocumentView.BuiltInMargins)
 			{
-				if (margin == null)
-					continue;
-
-				DependencyObject parent = VisualTreeHelper.GetParent(margin);
-				if (parent != _marginsPanel)
-				{
-					Panel oldPanel = parent as Panel;
-					if (oldPanel != null)
-						oldPanel.Children.Remove(margin);
-
-					DockPanel.SetDock(margin, margin.Placement);
-					_marginsPanel.Children.Insert(Math.Min(index, _marginsPanel.Children.Count), margin);
-				}
-
-				index++;
+				DockPanel.SetDock(margin, margin.Placement);
+				_marginsPanel.Children.Insert(index++, margin);
 			}
 		}
 

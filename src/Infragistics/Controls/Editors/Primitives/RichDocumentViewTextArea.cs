@@ -227,14 +227,15 @@ namespace Infragistics.Controls.Editors.Primitives
 		#region OnRender
 
 		/// <summary>
-		/// Draws the background; without one the area is still filled (transparently) so that it receives the mouse everywhere.
+		/// Draws the background (transparent when there is none, so that the area receives the mouse everywhere). The view scrolls
+		/// horizontally by moving the text area left, so the background reaches as far right as the visible part does.
 		/// </summary>
 		protected override void OnRender(DrawingContext dc)
 		{
-			base.OnRender(dc);
+			Rect area = new Rect(this.RenderSize);
+			area.Width += Math.Max(0, -this.RenderTransform.Value.OffsetX);
 
-			if (this.Background == null)
-				dc.DrawRectangle(Brushes.Transparent, null, new Rect(this.RenderSize));
+			dc.DrawRectangle(this.Background ?? Brushes.Transparent, null, area);
 		}
 
 		#endregion //OnRender

@@ -808,7 +808,7 @@ namespace Infragistics.Controls.Editors
 			bool isLastColumn = col == colCount - 1;
 			bool isLastCell = isLastRow && isLastColumn;
 
-			if (isLastCell)
+			if (isLastCell && !isShiftPressed)
 			{
 				RichTextDocument document = documentView.Document;
 
