@@ -811,6 +811,7 @@ namespace Infragistics.Controls.Editors
                 {
                     return line != newLine;
                 }
+                return true;
             }
             return false;
         }

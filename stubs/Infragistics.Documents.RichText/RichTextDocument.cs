@@ -90,7 +90,7 @@ namespace Infragistics.Documents.RichText
 		public bool IsReadOnly
 		{
 			get { return this._isReadOnly; }
-			internal set
+			set
 			{
 				if (this._isReadOnly == value)
 					return;

@@ -671,7 +671,8 @@ namespace Infragistics.Documents.RichText
 		private void ExtendTo(int documentOffset)
 		{
 			int anchor = this.SelectionAnchorOffset ?? (this._isSelectionInverted ? this._range.End : this._range.Start);
-			int offset = this.ClampOffset(documentOffset);
+			// The active end stays where the caret can stand: not after the final paragraph mark.
+			int offset = Math.Min(this.ClampOffset(documentOffset), Math.Max(0, this.DocumentLength - 1));
 
 			this.ClearListIndicators();
 			if (this._isCellSelection && this._isMultiSelecting == false)

@@ -271,7 +271,8 @@ namespace Infragistics.Controls.Editors
 
 			this.UpdatePixelLocation();
 
-			if (makeLocationPreferred)
+			// A click (the selection set while the mouse is down) makes the location preferred too.
+			if (makeLocationPreferred || documentView.SelectionManager.IsMouseDown)
 			{
 				if (this._isPixelLocationCurrent)
 					this.PreferredCaretOffsetX = this._pixelLocation.X;

@@ -5,7 +5,7 @@ namespace Infragistics.Controls.Editors
 	/// <summary>
 	/// A span of the document that matches a search; the editor highlights the spans in <see cref="FindReplaceManager.HighlightMatches"/>.
 	/// </summary>
-	internal class FindMatch
+	public class FindMatch
 	{
 		#region Constructor
 
@@ -13,7 +13,7 @@ namespace Infragistics.Controls.Editors
 		/// Creates a match for the specified span of the document.
 		/// </summary>
 		/// <param name="span">The span of the document that matched.</param>
-		internal FindMatch(DocumentSpan span)
+		public FindMatch(DocumentSpan span)
 		{
 			this.Span = span;
 		}

@@ -57,7 +57,7 @@ namespace Infragistics.Controls.Editors
 		/// Replaces the matches to highlight and makes the editor repaint its lines.
 		/// </summary>
 		/// <param name="matches">The new matches, in any order; null clears the highlights.</param>
-		internal void SetHighlightMatches(IEnumerable<FindMatch> matches)
+		public void SetHighlightMatches(IEnumerable<FindMatch> matches)
 		{
 			List<FindMatch> newMatches = matches == null
 				? new List<FindMatch>()

@@ -6,7 +6,7 @@ namespace Infragistics.Controls.Editors
 	/// A command source that runs a <see cref="RichTextEditorCommand"/> of its <see cref="CommandType"/>; the editor's context menu
 	/// attaches one to each of its command items (Commanding.Command) with the editor as the parameter.
 	/// </summary>
-	internal class RichTextEditorCommandSource : CommandSource
+	public class RichTextEditorCommandSource : CommandSource
 	{
 		#region Member Variables
 

@@ -3,7 +3,7 @@ namespace Infragistics.Controls.Editors
 	/// <summary>
 	/// The actions a <see cref="RichTextEditorCommand"/> performs on the active view of a <see cref="XamRichTextEditor"/>.
 	/// </summary>
-	internal enum RichTextEditorCommandType
+	public enum RichTextEditorCommandType
 	{
 		/// <summary>
 		/// Moves the selected content to the clipboard.

@@ -1662,6 +1662,8 @@ namespace Infragistics.Controls.Editors
 					ReferenceEquals(this.FontSpecification, lineContent.Font) &&
 					this.UnderlineType == lineContent.CharacterSettings.UnderlineType &&
 					this.UnderlineColor == lineContent.CharacterSettings.UnderlineColor &&
+					this.StrikeThrough == lineContent.CharacterSettings.StrikeThrough &&
+					this.DoubleStrikeThrough == lineContent.CharacterSettings.DoubleStrikeThrough &&
 					this.IsParagraphMark == lineContent.IsParagraphMark &&
 					this.IsNewLine == lineContent.IsNewLine &&
 					lineContent.IsTab == false &&

@@ -251,7 +251,8 @@ namespace Infragistics.Controls.Editors.Primitives
 
 			ScrollManager scrollManager = documentView.ScrollManager;
 			ScrollBar verticalScrollBar = scrollManager.VerticalScrollBar;
-			if (verticalScrollBar == null || !scrollManager.GetIsVerticalScrollBarNeeded())
+			// In an editor of unlimited height (no vertical scroll bar shown) the wheel is left to the host.
+			if (verticalScrollBar == null || documentView.RichTextEditor.IsInInfiniteHeightContainer || !scrollManager.GetIsVerticalScrollBarNeeded())
 				return;
 
 			documentView.OnVerticalViewOffsetChangedByUser();
