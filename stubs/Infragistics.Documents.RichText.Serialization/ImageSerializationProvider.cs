@@ -5,8 +5,8 @@ using System.Windows.Media.Imaging;
 namespace Infragistics.Documents.RichText.Serialization
 {
 	/// <summary>
-	/// Images on the clipboard as bitmaps: an image of a fragment is written as a bitmap (or PNG to a stream), and a bitmap is read as
-	/// a document holding one image.
+	/// Images on the clipboard as bitmaps: an image of a fragment is written as a bitmap, and a bitmap is read as a document
+	/// holding one image.
 	/// </summary>
 	public class ImageSerializationProvider : SerializationProviderBase
 	{
@@ -41,17 +41,9 @@ namespace Infragistics.Documents.RichText.Serialization
 
 		#region Methods
 
-		/// <summary>Writes the first image of the fragment as PNG (nothing when it holds no bitmap image).</summary>
+		// Nothing saves images to a stream (the editor's pre-JIT skips this provider): the clipboard takes the bitmap itself.
 		internal override void Save(RichTextDocument fragment, Stream stream)
 		{
-			BitmapSource bitmap = FindBitmap(fragment.RootNode);
-
-			if (bitmap == null)
-				return;
-
-			PngBitmapEncoder encoder = new PngBitmapEncoder();
-			encoder.Frames.Add(BitmapFrame.Create(bitmap));
-			encoder.Save(stream);
 		}
 
 		internal override object CreateClipboardValue(RichTextDocument fragment)

@@ -33,11 +33,6 @@ namespace Infragistics.Documents.RichText
 			this._argb = argb;
 		}
 
-		internal ColorInfo(Color color)
-			: this(((uint)color.A << 24) | ((uint)color.R << 16) | ((uint)color.G << 8) | color.B)
-		{
-		}
-
 		#endregion //Constructor
 
 		#region Properties
@@ -154,14 +149,6 @@ namespace Infragistics.Documents.RichText
 		public override int GetHashCode()
 		{
 			return this._isAutomatic ? -1 : (int)this._argb;
-		}
-
-		/// <summary>
-		/// Returns "Automatic" or the colour as #AARRGGBB.
-		/// </summary>
-		public override string ToString()
-		{
-			return this._isAutomatic ? "Automatic" : "#" + this._argb.ToString("X8");
 		}
 
 		#endregion //Methods

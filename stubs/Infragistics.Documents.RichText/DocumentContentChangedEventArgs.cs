@@ -11,16 +11,14 @@ namespace Infragistics.Documents.RichText
 		#region Member Variables
 
 		private readonly DocumentChangeType _changeType;
-		private readonly RichTextDocumentVersion _version;
 
 		#endregion //Member Variables
 
 		#region Constructor
 
-		internal DocumentContentChangedEventArgs(DocumentChangeType changeType, RichTextDocumentVersion version)
+		internal DocumentContentChangedEventArgs(DocumentChangeType changeType)
 		{
 			this._changeType = changeType;
-			this._version = version;
 		}
 
 		#endregion //Constructor
@@ -33,14 +31,6 @@ namespace Infragistics.Documents.RichText
 		public DocumentChangeType ChangeType
 		{
 			get { return this._changeType; }
-		}
-
-		/// <summary>
-		/// Returns the document version the change produced.
-		/// </summary>
-		internal RichTextDocumentVersion Version
-		{
-			get { return this._version; }
 		}
 
 		#endregion //Properties

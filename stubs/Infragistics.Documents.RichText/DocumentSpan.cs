@@ -59,14 +59,6 @@ namespace Infragistics.Documents.RichText
 			return documentOffset >= this._start && documentOffset < this.End;
 		}
 
-		/// <summary>
-		/// Returns the span as "[start, end)".
-		/// </summary>
-		public override string ToString()
-		{
-			return "[" + this._start + ", " + this.End + ")";
-		}
-
 		#endregion //Methods
 	}
 }

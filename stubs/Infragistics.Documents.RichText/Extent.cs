@@ -6,7 +6,7 @@ namespace Infragistics.Documents.RichText
 	/// <summary>
 	/// A length, kept in logical pixels (1/96 inch) and readable in other units.
 	/// </summary>
-	public struct Extent : IEquatable<Extent>
+	public struct Extent
 	{
 		#region Member Variables
 
@@ -116,38 +116,6 @@ namespace Infragistics.Documents.RichText
 		internal static Extent FromPoints(double value)
 		{
 			return new Extent(value, ExtentUnitType.Points);
-		}
-
-		/// <summary>
-		/// Returns true when the other extent has the same length.
-		/// </summary>
-		public bool Equals(Extent other)
-		{
-			return this._logicalPixels == other._logicalPixels;
-		}
-
-		/// <summary>
-		/// Returns true when the object is an extent of the same length.
-		/// </summary>
-		public override bool Equals(object obj)
-		{
-			return obj is Extent && this.Equals((Extent)obj);
-		}
-
-		/// <summary>
-		/// Returns a hash code of the length.
-		/// </summary>
-		public override int GetHashCode()
-		{
-			return this._logicalPixels.GetHashCode();
-		}
-
-		/// <summary>
-		/// Returns the length in points.
-		/// </summary>
-		public override string ToString()
-		{
-			return this.Points.ToString(System.Globalization.CultureInfo.InvariantCulture) + "pt";
 		}
 
 		#endregion //Methods

@@ -13,15 +13,6 @@ namespace Infragistics.Documents.RichText
 
 		#endregion //Member Variables
 
-		#region Constructor
-
-		internal HighlightColor(uint argb)
-		{
-			this._argb = argb;
-		}
-
-		#endregion //Constructor
-
 		#region Properties
 
 		internal uint Argb

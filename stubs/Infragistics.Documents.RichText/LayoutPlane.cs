@@ -4,14 +4,11 @@ namespace Infragistics.Documents.RichText
 {
 	/// <summary>
 	/// The plane (layer) of a layout that a content host renders. All text, tables and inline images of a web layout are in the
-	/// <see cref="Middle"/> plane; nothing floats in front of the text, so the <see cref="Final"/> plane holds no blocks.
+	/// <see cref="Middle"/> plane.
 	/// </summary>
 	public enum LayoutPlane
 	{
 		/// <summary>The text plane: paragraphs, tables and inline images.</summary>
-		Middle,
-
-		/// <summary>The plane in front of the text (floating objects).</summary>
-		Final
+		Middle
 	}
 }

@@ -478,25 +478,11 @@ namespace Infragistics.Documents.RichText
 			if (tab.IsInListNumberGroup && listTextStart > x + 1)
 				return listTextStart - x;
 
-			double stop = double.NaN;
-			IList<Extent> tabStops = this._settings.TabStops;
-			if (tabStops != null)
-			{
-				foreach (Extent tabStop in tabStops)
-				{
-					double position = this._leftIndent + tabStop.LogicalPixels;
-					if (position > x + 1 && (double.IsNaN(stop) || position < stop))
-						stop = position;
-				}
-			}
-
-			if (double.IsNaN(stop))
-			{
-				if (x < this._leftIndent - 1)
-					stop = this._leftIndent;
-				else
-					stop = this._leftIndent + (System.Math.Floor((x - this._leftIndent + 1) / TabInterval) + 1) * TabInterval;
-			}
+			double stop;
+			if (x < this._leftIndent - 1)
+				stop = this._leftIndent;
+			else
+				stop = this._leftIndent + (System.Math.Floor((x - this._leftIndent + 1) / TabInterval) + 1) * TabInterval;
 
 			return stop - x;
 		}

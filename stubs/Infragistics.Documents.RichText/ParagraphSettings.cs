@@ -1,6 +1,4 @@
 // Stand-in for the maker's rich text engine (Infragistics.Documents.RichText), written for this project from its callers.
-using System.Collections.Generic;
-using System.Linq;
 
 namespace Infragistics.Documents.RichText
 {
@@ -30,16 +28,11 @@ namespace Infragistics.Documents.RichText
 		public BlockNodeBorders Borders { get; set; }
 
 		/// <summary>
-		/// Gets/sets the custom tab stop positions, measured from the left indent (null: none; default stops every half inch).
-		/// </summary>
-		internal IList<Extent> TabStops { get; set; }
-
-		/// <summary>
-		/// Returns true when the paragraph has custom tab stops.
+		/// Returns true when the paragraph has custom tab stops; no paragraph is given any (tabs stop every half inch).
 		/// </summary>
 		public bool HasTabStops
 		{
-			get { return this.TabStops != null && this.TabStops.Count > 0; }
+			get { return false; }
 		}
 
 		#endregion //Properties
@@ -48,12 +41,7 @@ namespace Infragistics.Documents.RichText
 
 		internal ParagraphSettings Clone()
 		{
-			ParagraphSettings clone = (ParagraphSettings)this.MemberwiseClone();
-
-			if (this.TabStops != null)
-				clone.TabStops = new List<Extent>(this.TabStops);
-
-			return clone;
+			return (ParagraphSettings)this.MemberwiseClone();
 		}
 
 		/// <summary>
@@ -70,7 +58,6 @@ namespace Infragistics.Documents.RichText
 			if (other.SpacingAfter != null) this.SpacingAfter = other.SpacingAfter;
 			if (other.Shading != null) this.Shading = other.Shading;
 			if (other.Borders != null) this.Borders = other.Borders;
-			if (other.TabStops != null) this.TabStops = new List<Extent>(other.TabStops);
 		}
 
 		/// <summary>
@@ -84,9 +71,6 @@ namespace Infragistics.Documents.RichText
 			if (this.SpacingAfter != other.SpacingAfter) this.SpacingAfter = null;
 			if (this.Shading != other.Shading) this.Shading = null;
 			if (this.Borders != other.Borders) this.Borders = null;
-
-			if (this.TabStops != null && (other.TabStops == null || this.TabStops.SequenceEqual(other.TabStops) == false))
-				this.TabStops = null;
 		}
 
 		#endregion //Methods

@@ -37,35 +37,18 @@ namespace Infragistics.Documents.RichText
 		}
 
 		/// <summary>
-		/// Returns the style used for the same border on the bottom or right side, where the order of its lines is mirrored
-		/// (thin-thick becomes thick-thin).
+		/// Returns the style used for the same border on the bottom or right side, where the order of its lines is mirrored;
+		/// only single borders are made, so it is the same style.
 		/// </summary>
 		public RichTextBorderType BottomRightComplement
 		{
-			get
-			{
-				switch (this._borderType)
-				{
-					case RichTextBorderType.ThinThickSmallGap: return RichTextBorderType.ThickThinSmallGap;
-					case RichTextBorderType.ThinThickMediumGap: return RichTextBorderType.ThickThinMediumGap;
-					case RichTextBorderType.ThinThickLargeGap: return RichTextBorderType.ThickThinLargeGap;
-					case RichTextBorderType.ThickThinSmallGap: return RichTextBorderType.ThinThickSmallGap;
-					case RichTextBorderType.ThickThinMediumGap: return RichTextBorderType.ThinThickMediumGap;
-					case RichTextBorderType.ThickThinLargeGap: return RichTextBorderType.ThinThickLargeGap;
-					default: return this._borderType;
-				}
-			}
+			get { return this._borderType; }
 		}
 
 		/// <summary>Returns the overall thickness of the border.</summary>
 		public Extent BorderThickness
 		{
 			get { return this._borderType == RichTextBorderType.None ? default(Extent) : this._borderThickness; }
-		}
-
-		internal ColorInfo Color
-		{
-			get { return this._color; }
 		}
 
 		/// <summary>Returns the thickness of each line of the border, outermost first.</summary>
@@ -112,74 +95,15 @@ namespace Infragistics.Documents.RichText
 			return colors;
 		}
 
+		// Only single borders are made: one line of the whole thickness, or none.
 		private void EnsureSegments()
 		{
 			if (this._lineSegmentExtents != null)
 				return;
 
-			double total = this._borderThickness.LogicalPixels;
-			double thin = System.Math.Max(0.75, total / 4);
-			double[] lines;
-			double gap;
-
-			switch (this._borderType)
-			{
-				case RichTextBorderType.None:
-					lines = new double[0];
-					gap = 0;
-					break;
-				case RichTextBorderType.ThinThickSmallGap:
-				case RichTextBorderType.ThinThickMediumGap:
-				case RichTextBorderType.ThinThickLargeGap:
-					lines = new double[] { thin, total };
-					gap = GetGap(this._borderType, thin, total);
-					break;
-				case RichTextBorderType.ThickThinSmallGap:
-				case RichTextBorderType.ThickThinMediumGap:
-				case RichTextBorderType.ThickThinLargeGap:
-					lines = new double[] { total, thin };
-					gap = GetGap(this._borderType, thin, total);
-					break;
-				case RichTextBorderType.ThinThickThinSmallGap:
-					lines = new double[] { thin, total, thin };
-					gap = thin;
-					break;
-				case RichTextBorderType.TripleDash:
-					lines = new double[] { total, total, total };
-					gap = total;
-					break;
-				default:
-					lines = new double[] { total };
-					gap = 0;
-					break;
-			}
-
-			Extent[] extents = new Extent[lines.Length];
-			Extent[] spacings = new Extent[lines.Length];
-
-			for (int i = 0; i < lines.Length; i++)
-			{
-				extents[i] = Extent.FromLogicalPixels(lines[i]);
-				spacings[i] = Extent.FromLogicalPixels(i == 0 ? 0 : gap);
-			}
-
-			this._lineSegmentSpacings = spacings;
-			this._lineSegmentExtents = extents;
-		}
-
-		private static double GetGap(RichTextBorderType borderType, double thin, double total)
-		{
-			switch (borderType)
-			{
-				case RichTextBorderType.ThinThickSmallGap:
-				case RichTextBorderType.ThickThinSmallGap:
-					return thin;
-				case RichTextBorderType.ThinThickMediumGap:
-				case RichTextBorderType.ThickThinMediumGap:
-					return total / 2;
-				default:
-					return total;
-			}
+			int count = this._borderType == RichTextBorderType.None ? 0 : 1;
+			this._lineSegmentSpacings = new Extent[count];
+			this._lineSegmentExtents = count == 0 ? new Extent[0] : new Extent[] { this._borderThickness };
 		}
 
 		#endregion //Methods

@@ -1060,7 +1060,7 @@ namespace Infragistics.Documents.RichText
 			EventHandler<DocumentContentChangedEventArgs> handler = this.ContentChanged;
 
 			if (handler != null)
-				handler(this, new DocumentContentChangedEventArgs(changeType, this._currentVersion));
+				handler(this, new DocumentContentChangedEventArgs(changeType));
 		}
 
 		private void OnPropertyChanged(string propertyName)

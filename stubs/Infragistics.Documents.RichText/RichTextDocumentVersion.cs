@@ -88,14 +88,6 @@ namespace Infragistics.Documents.RichText
 			return offset;
 		}
 
-		/// <summary>
-		/// Returns the number of the version.
-		/// </summary>
-		public override string ToString()
-		{
-			return this._version.ToString();
-		}
-
 		#endregion //Methods
 	}
 }

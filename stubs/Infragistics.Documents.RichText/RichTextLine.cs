@@ -172,14 +172,6 @@ namespace Infragistics.Documents.RichText
 		}
 
 		/// <summary>
-		/// Returns the right edge of the line's visible content (see <see cref="GetTextRight"/>).
-		/// </summary>
-		internal double TextRight
-		{
-			get { return GetTextRight(this._contents); }
-		}
-
-		/// <summary>
 		/// Returns the right edge of the line's content, with or without the paragraph mark at its end.
 		/// </summary>
 		internal double GetRight(bool includeParagraphMark)

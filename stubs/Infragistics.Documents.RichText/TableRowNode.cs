@@ -21,12 +21,6 @@ namespace Infragistics.Documents.RichText
 		/// <summary>Gets/sets the height of the row (null: as high as its content).</summary>
 		internal Extent? Height { get; set; }
 
-		/// <summary>Returns the table holding the row.</summary>
-		internal TableNode Table
-		{
-			get { return this.Parent as TableNode; }
-		}
-
 		internal override int EndMarkOffsetCount
 		{
 			get { return 1; }

@@ -82,14 +82,6 @@ namespace Infragistics.Documents.RichText
 			return new VersionedDocumentOffset(offset, current);
 		}
 
-		/// <summary>
-		/// Returns the offset and its version.
-		/// </summary>
-		public override string ToString()
-		{
-			return this._offset + " (v" + this._version + ")";
-		}
-
 		#endregion //Methods
 
 		#region Operators

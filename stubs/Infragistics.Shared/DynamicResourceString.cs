@@ -42,17 +42,5 @@ namespace Infragistics.Shared
 		}
 
 		#endregion //Properties
-
-		#region ToString
-
-		/// <summary>
-		/// Returns the current value of the string.
-		/// </summary>
-		public override string ToString()
-		{
-			return this.Value;
-		}
-
-		#endregion //ToString
 	}
 }

@@ -7,19 +7,16 @@ namespace Infragistics.Controls.Editors
 	{
 		#region Member Variables
 
-		private static readonly AdornmentLayerInfo s_caret = new AdornmentLayerInfo("Caret");
-		private static readonly AdornmentLayerInfo s_selection = new AdornmentLayerInfo("Selection");
-		private static readonly AdornmentLayerInfo s_editGlyphs = new AdornmentLayerInfo("EditGlyphs");
-
-		private readonly string _name;
+		private static readonly AdornmentLayerInfo s_caret = new AdornmentLayerInfo();
+		private static readonly AdornmentLayerInfo s_selection = new AdornmentLayerInfo();
+		private static readonly AdornmentLayerInfo s_editGlyphs = new AdornmentLayerInfo();
 
 		#endregion //Member Variables
 
 		#region Constructor
 
-		private AdornmentLayerInfo(string name)
+		private AdornmentLayerInfo()
 		{
-			this._name = name;
 		}
 
 		#endregion //Constructor
@@ -63,17 +60,5 @@ namespace Infragistics.Controls.Editors
 		#endregion //Selection
 
 		#endregion //Properties
-
-		#region Base Class Overrides
-
-		/// <summary>
-		/// Returns the name of the layer.
-		/// </summary>
-		public override string ToString()
-		{
-			return this._name;
-		}
-
-		#endregion //Base Class Overrides
 	}
 }

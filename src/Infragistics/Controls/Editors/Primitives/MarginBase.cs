@@ -8,18 +8,6 @@ namespace Infragistics.Controls.Editors.Primitives
 	/// </summary>
 	internal abstract class MarginBase : Control
 	{
-		#region Constructor
-
-		/// <summary>
-		/// Initializes a margin docked on the given side of the text area.
-		/// </summary>
-		protected MarginBase(Dock placement)
-		{
-			this.Placement = placement;
-		}
-
-		#endregion //Constructor
-
 		#region Properties
 
 		#region Placement
@@ -30,7 +18,6 @@ namespace Infragistics.Controls.Editors.Primitives
 		internal Dock Placement
 		{
 			get;
-			private set;
 		}
 
 		#endregion //Placement
