@@ -1746,6 +1746,12 @@ namespace Infragistics.Controls.Editors
         protected internal virtual void OnLoaded()
         {
             this._updateCachedPositionInfoAfterNextLayout = true;
+            if ( this._layoutManager != null )
+            {
+                // Unloading unhooked the layout manager; hook it again (once).
+                this._layoutManager.PropertyChanged -= LayoutManager_PropertyChanged;
+                this._layoutManager.PropertyChanged += LayoutManager_PropertyChanged;
+            }
             if ( this.RichTextEditor != null )
             {
                 this.RichTextEditor.Dispatcher.BeginInvoke( new Action( () =>
@@ -2588,7 +2594,7 @@ namespace Infragistics.Controls.Editors
                 switch ( layoutStyle )
                 {
                     case RichDocumentViewLayoutStyle.WebLayout:
-                        return Math.Max( 0, this.MaximumVerticalScrollExtent );
+                        return Math.Max( 0, this.MaximumVerticalScrollExtent - this.Presenter.TextArea.ActualHeight );
                 }
                 return 0;
             }

@@ -815,9 +815,9 @@ namespace Infragistics.Documents.RichText
 		/// Inserts a row of empty cells (shaped like the row at the offset) above or below the row at the offset.
 		/// </summary>
 		/// <param name="documentOffset">An offset in the row.</param>
-		/// <param name="insertAbove">True to insert above the row, false below it.</param>
+		/// <param name="insertAfter">True to insert below the row, false above it.</param>
 		/// <param name="cancelMessage">Why nothing was inserted, or null.</param>
-		public TableRowNode InsertTableRow(int documentOffset, bool insertAbove, out string cancelMessage)
+		public TableRowNode InsertTableRow(int documentOffset, bool insertAfter, out string cancelMessage)
 		{
 			TableRowNode row = this.GetNodeAtDocumentOffset<TableRowNode>(documentOffset);
 
@@ -835,7 +835,7 @@ namespace Infragistics.Documents.RichText
 			try
 			{
 				NodeBase table = row.Parent;
-				table.InsertChild(table.IndexOfChild(row) + (insertAbove ? 0 : 1), newRow);
+				table.InsertChild(table.IndexOfChild(row) + (insertAfter ? 1 : 0), newRow);
 			}
 			finally
 			{

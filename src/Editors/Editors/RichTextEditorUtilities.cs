@@ -549,7 +549,7 @@ namespace Infragistics.Controls.Editors
         {
             if (address.Length > 6 &&
                 address.Substring(0, 7).ToLower() != "http://" &&
-                (address.Length > 7 && address.Substring(0, 8).ToLower() != "https://")) // URI Hyperlink (should support any string of this pattern: ab://, or a://, as it is the most generic format)
+                (address.Length < 8 || address.Substring(0, 8).ToLower() != "https://")) // URI Hyperlink (should support any string of this pattern: ab://, or a://, as it is the most generic format)
             {
                 return "http://" + address;
             }

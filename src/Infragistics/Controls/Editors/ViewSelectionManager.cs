@@ -1505,7 +1505,7 @@ namespace Infragistics.Controls.Editors
 			//
 			var element = hitTestInfo.TableCellLayoutNode as ILayoutBlock;
 
-			while (!(element.ParentBlock is TableRowLayoutNode) || element.ParentBlock == null)
+			while (element != null && !(element.ParentBlock is TableRowLayoutNode))
 			{
 				element = element.ParentBlock;
 			}

@@ -446,10 +446,11 @@ namespace Infragistics.Controls.Editors
 		{
 			get
 			{
-				if (s_textDecorationsCache == null || !s_textDecorationsCache.IsAlive)
-					s_textDecorationsCache = new WeakReference(new Dictionary<string, TextDecorationCollection>(5));
+				Dictionary<string, TextDecorationCollection> textDecorationsCache = CoreUtilities.GetWeakReferenceTargetSafe(s_textDecorationsCache) as Dictionary<string, TextDecorationCollection>;
+				if (textDecorationsCache == null)
+					s_textDecorationsCache = new WeakReference(textDecorationsCache = new Dictionary<string, TextDecorationCollection>(5));
 
-				return CoreUtilities.GetWeakReferenceTargetSafe(s_textDecorationsCache) as Dictionary<string, TextDecorationCollection>;
+				return textDecorationsCache;
 			}
 		}
 
@@ -692,7 +693,7 @@ namespace Infragistics.Controls.Editors
 		#region ProcessSearchHighlights
 
 		[ThreadStatic]
-		private static SolidColorBrush s_searchHighlightsBrush = new SolidColorBrush(Color.FromArgb(255, 255, 220, 0));
+		private static SolidColorBrush s_searchHighlightsBrush;
 
 		internal void ProcessSearchHighlights(IContentElementHost contentElementHost, DrawingContext drawingContext)
 		{
@@ -753,7 +754,7 @@ namespace Infragistics.Controls.Editors
 						Point textDocumentMatchBottomRight = new Point(matchBottomRight.Value.X, this.TextAreaOffsetY + this.RichTextLine.OverallHeight.LogicalPixels - 2);
 
 						drawingContext.DrawRectangle(
-							s_searchHighlightsBrush,
+							s_searchHighlightsBrush ?? (s_searchHighlightsBrush = new SolidColorBrush(Color.FromArgb(255, 255, 220, 0))),
 							null,
 							new Rect(
 								textDocumentMatchTopLeft.X - this.TextAreaOffsetX,
@@ -1312,8 +1313,8 @@ namespace Infragistics.Controls.Editors
 				if (currentLineContent.ProcessedForStrikethroughLength == true)
 					return 0;
 
-				strikethrough = (bool)currentLineContent.StrikeThrough;
-				doubleStrikethrough = (bool)currentLineContent.DoubleStrikeThrough;
+				strikethrough = currentLineContent.StrikeThrough == true;
+				doubleStrikethrough = currentLineContent.DoubleStrikeThrough == true;
 
 				if (!strikethrough && !doubleStrikethrough)
 					return 0;
@@ -1674,7 +1675,7 @@ namespace Infragistics.Controls.Editors
 					((lineContent.Content is ImageLayoutNode) == false) &&
 					this.IsImage == false)
 				{
-					string fullLengthText = lineContent.Text;
+					string fullLengthText = lineContent.ContentType == RichTextLineContentType.WordBreak ? "" : lineContent.Text;
 
 					// Add length
 					if (!string.IsNullOrEmpty(fullLengthText))

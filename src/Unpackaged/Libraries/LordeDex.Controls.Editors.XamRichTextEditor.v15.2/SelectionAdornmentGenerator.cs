@@ -183,6 +183,9 @@ namespace Infragistics.Controls.Editors
 
         private void _selectionManager_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (!this._adornmentsInitialized)
+                return;
+
             switch (e.PropertyName)
             {
                 case "Length":

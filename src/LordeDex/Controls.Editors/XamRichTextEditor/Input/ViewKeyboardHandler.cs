@@ -716,35 +716,38 @@ namespace Infragistics.Controls.Editors
 			// Make sure the line info is updated for the paragraph which contained the selection start (see comment below).
 			documentView.LayoutManager.EnsureStatusIsComplete();
 
-			// We need to make sure that the lineIndex we are going to use to scroll the selection start back
-			// into the view is still valid.  It should always be, but we use min here just as a safety precaution
-			// in case something unexpected happened.
-			lineIndex = Math.Min(lineIndex, ((ParagraphLayoutNode)paragraph).LineCount - 1);
-			line = ((ParagraphLayoutNode)paragraph).GetLineAtIndex(lineIndex);
-			int lineStartDocFilePosition = RichTextEditorUtilities.GetDocumentOffsetOfRichTextLine(line, (ParagraphLayoutNode)paragraph);
-
-			// If indenting would scroll the selection start off the screen we need to move the selection start to keep it in the same
-			// position that it was previously (vertically).
-
-			if (lineStartDocFilePosition != selection.Start && !selectionManager.SelectionStartsInList)
+			if (foundLine)
 			{
-				int docPos = selection.Start;
-				int numTabsToSkip = 0;
-				// Start scanning backwards at the selection start for tab characters.  We are going to shift the selection start back to
-				// the beginning of the line.  That means the selection start might have moved to the line start beforeb the tabs that
-				// were inserted.
-				for (; docPos > lineStartDocFilePosition; docPos--)
+				// We need to make sure that the lineIndex we are going to use to scroll the selection start back
+				// into the view is still valid.  It should always be, but we use min here just as a safety precaution
+				// in case something unexpected happened.
+				lineIndex = Math.Min(lineIndex, ((ParagraphLayoutNode)paragraph).LineCount - 1);
+				line = ((ParagraphLayoutNode)paragraph).GetLineAtIndex(lineIndex);
+				int lineStartDocFilePosition = RichTextEditorUtilities.GetDocumentOffsetOfRichTextLine(line, (ParagraphLayoutNode)paragraph);
+
+				// If indenting would scroll the selection start off the screen we need to move the selection start to keep it in the same
+				// position that it was previously (vertically).
+
+				if (lineStartDocFilePosition != selection.Start && !selectionManager.SelectionStartsInList)
 				{
-					string text = document.GetTextInSpan(new DocumentSpan(docPos - 1, 1));
+					int docPos = selection.Start;
+					int numTabsToSkip = 0;
+					// Start scanning backwards at the selection start for tab characters.  We are going to shift the selection start back to
+					// the beginning of the line.  That means the selection start might have moved to the line start beforeb the tabs that
+					// were inserted.
+					for (; docPos > lineStartDocFilePosition; docPos--)
+					{
+						string text = document.GetTextInSpan(new DocumentSpan(docPos - 1, 1));
 
-					if (text == "\t")
-						++numTabsToSkip;
-					else
-						break;
+						if (text == "\t")
+							++numTabsToSkip;
+						else
+							break;
+					}
+
+					if (lineStartDocFilePosition != (selection.Start - numTabsToSkip))
+						selection.MoveRange(lineStartDocFilePosition - selection.Start);
 				}
-
-				if (lineStartDocFilePosition != (selection.Start - numTabsToSkip))
-					selection.MoveRange(lineStartDocFilePosition - selection.Start);
 			}
 
 			transaction.Commit();
@@ -826,7 +829,7 @@ namespace Infragistics.Controls.Editors
 				TableNode table = (hitTestInfo.TableLayoutNode as TableLayoutNode).DocumentNode as TableNode;
 
 				string cancelMessage = null;
-				TableRowNode newRow = documentView.Document.InsertTableRow(table.GetRow(rowCount - 1).GetDocumentOffset(), false, out cancelMessage);
+				TableRowNode newRow = documentView.Document.InsertTableRow(table.GetRow(rowCount - 1).GetDocumentOffset(), true, out cancelMessage);
 
 				if (string.IsNullOrEmpty(cancelMessage) && null != newRow)
 				{

@@ -156,12 +156,13 @@ namespace Infragistics.Controls.Editors
 		{
 			get
 			{
-				if (s_metricsProvider == null || !s_metricsProvider.IsAlive)
+				MetricsProvider metricsProvider = CoreUtilities.GetWeakReferenceTargetSafe(s_metricsProvider) as MetricsProvider;
+				if (metricsProvider == null)
 				{
-					s_metricsProvider = new WeakReference(new MetricsProvider());
+					s_metricsProvider = new WeakReference(metricsProvider = new MetricsProvider());
 				}						
 
-				return CoreUtilities.GetWeakReferenceTargetSafe(s_metricsProvider) as MetricsProvider;
+				return metricsProvider;
 			}
 		}
 		#endregion // MetricsProvider

@@ -1045,7 +1045,7 @@ namespace Infragistics.Controls.Editors
 		private static void OnZoomLevelPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			XamRichTextEditor editor = (XamRichTextEditor)d;
-			editor.ZoomLevelAsPercentage = (int)((double)e.NewValue * 100.0);
+			editor.ZoomLevelAsPercentage = (int)Math.Round((double)e.NewValue * 100.0);
 		}
 
 		/// <summary>
