@@ -239,7 +239,7 @@ namespace Infragistics.Controls.Editors
                     }
                     if (transformGroup.Children.Count == 1)
                     {
-                        caretPresenter.RenderTransform = transformGroup.Children[0] as Transform;
+                        caretPresenter.RenderTransform = transformGroup.Children[0];
                     }
                     else if (transformGroup.Children.Count < 1)
                     {

@@ -634,7 +634,7 @@ namespace Infragistics.Controls.Editors
 			// When inserting a paragraph in between parts of a hyperlink we should not apply the
 			// text decoration to the custom hyperlink style of the paragraph that appears before
 			// the caret.  Therefore we need to see if the current style id is a custom hyperlink style.
-			DocumentSpan searchSpan = new DocumentSpan((int)Math.Max(0, ((int)documentOffset) - 1), 1);
+			DocumentSpan searchSpan = new DocumentSpan(Math.Max(0, ((int)documentOffset) - 1), 1);
 			var runsToSearch = document.GetRuns(searchSpan, false);
 
 			if (runsToSearch != null)
@@ -661,7 +661,7 @@ namespace Infragistics.Controls.Editors
 				this._runStyleIdInEffectBeforeLastParagraphInsert = string.Empty;
 			}
 
-			cancelMessage = RichTextEditorUtilities.InsertParagraphHelper(documentView, document, (VersionedDocumentOffset)documentOffset);
+			cancelMessage = RichTextEditorUtilities.InsertParagraphHelper(documentView, document, documentOffset);
 			return cancelMessage;
 		}
 		//		private string PerformInsertParagraph(RichDocumentView documentView, RichTextDocument document, VersionedDocumentOffset documentOffset)

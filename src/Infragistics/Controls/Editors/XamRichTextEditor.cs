@@ -240,7 +240,7 @@ namespace Infragistics.Controls.Editors
 			DependencyPropertyUtilities.CreateMetadata(1.0,
 				OnZoomLevelPropertyChanged));
 
-		private static readonly DependencyPropertyKey ZoomLevelAsPercentagePropertyKey = DependencyPropertyUtilities.RegisterReadOnly("ZoomLevelAsPercentage", typeof(int), typeof(XamRichTextEditor), (int)(100), null);
+		private static readonly DependencyPropertyKey ZoomLevelAsPercentagePropertyKey = DependencyPropertyUtilities.RegisterReadOnly("ZoomLevelAsPercentage", typeof(int), typeof(XamRichTextEditor), 100, null);
 
 		/// <summary>
 		/// Identifies the <see cref="ZoomLevelAsPercentage"/> dependency property
