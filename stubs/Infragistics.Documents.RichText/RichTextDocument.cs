@@ -131,7 +131,7 @@ namespace Infragistics.Documents.RichText
 			{
 				return new CharacterSettings
 				{
-					FontName = "Calibri",
+					FontName = MetricsProvider.DefaultFontName,
 					FontSize = Extent.FromPoints(11),
 					Bold = false,
 					Italics = false,

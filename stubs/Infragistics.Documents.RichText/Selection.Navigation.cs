@@ -316,11 +316,11 @@ namespace Infragistics.Documents.RichText
 		{
 			switch (c)
 			{
-				case '\r':
+				case NodeBase.ParagraphMarkCharacter:
 				case '\n':
-				case '\a':
+				case NodeBase.CellMarkCharacter:
 					return CharacterKind.Break;
-				case '\uFFFC':
+				case NodeBase.ObjectCharacter:
 					return CharacterKind.Object;
 			}
 
@@ -358,7 +358,7 @@ namespace Infragistics.Documents.RichText
 				return lines;
 
 			int start = node.GetDocumentOffset() + node.PrefixOffsetCount;
-			double contentTop = ((ILayoutBlock)paragraph).ContentOverallOffsetY.LogicalPixels;
+			double contentTop = paragraph.ContentOverallOffsetY.LogicalPixels;
 			int lineCount = paragraph.LineCount;
 
 			for (int i = 0; i < lineCount; i++)

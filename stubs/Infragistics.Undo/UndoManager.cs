@@ -122,7 +122,7 @@ namespace Infragistics.Undo
 			if (index < 0)
 			{
 				if (commit == false)
-					this.RunUndoing(transaction.UndoUnits);
+					this.RunWhileUndoingOrRedoing(transaction.UndoUnits);
 
 				return;
 			}
@@ -140,7 +140,7 @@ namespace Infragistics.Undo
 
 			if (commit == false)
 			{
-				this.RunUndoing(transaction.UndoUnits);
+				this.RunWhileUndoingOrRedoing(transaction.UndoUnits);
 				return;
 			}
 
@@ -161,15 +161,15 @@ namespace Infragistics.Undo
 				from.RemoveAt(from.Count - 1);
 
 				if (undo)
-					this.RunUndoing(unit.Undo);
+					this.RunWhileUndoingOrRedoing(unit.Undo);
 				else
-					this.RunUndoing(unit.Redo);
+					this.RunWhileUndoingOrRedoing(unit.Redo);
 
 				to.Add(unit);
 			}
 		}
 
-		private void RunUndoing(System.Action action)
+		private void RunWhileUndoingOrRedoing(System.Action action)
 		{
 			this._undoRedoDepth++;
 

@@ -84,7 +84,7 @@ namespace Infragistics.Controls.Editors
 			if (string.IsNullOrEmpty(name))
 				throw new ArgumentException("The resource name cannot be null or empty.", "name");
 
-			object value = (object)ResourceCustomizerLocator.Customizer.GetCustomizedString(name) ?? _resources.GetObject(name);
+			object value = ResourceCustomizerLocator.Customizer.GetCustomizedString(name) ?? _resources.GetObject(name);
 
 			if (value == null)
 				throw new ArgumentException(string.Format("The resource object '{0}' cannot be found.", name), "name");
